@@ -1,0 +1,217 @@
+using UnityEngine;
+using System;
+using System.IO;
+using System.Collections;
+using JsonFx.Json;
+
+public class UploadResponse{
+	public string signature;
+	public string serverAlbumId;
+	public string serverSceneId;
+}
+
+/// <summary>
+/// Runs its coroutines on a hidden GameObject and reports progress through the status events.
+/// </summary>
+public static class CloudManager {
+
+	public static event UploadStatusChangedEventHandler OnUploadStatusChanged;
+	public static event DownloadStatusChangedEventHandler OnDownloadStatusChanged;
+	public delegate void UploadStatusChangedEventHandler (UploadStatus status);
+	public delegate void DownloadStatusChangedEventHandler (DownloadStatus status);
+
+	public enum UploadStatus{
+		Prepairing, SceneAlreadyUploaded, Uploading, UploadDone, UploadFailed
+	}
+	public enum DownloadStatus{
+		Prepairing, SceneAlreadyPresent, KeyError, Downloading, DownloadDone, DownloadFailed
+	}
+
+	/// <summary>
+	/// A valid key is exactly 6 characters, each an uppercase letter or a colon.
+	/// </summary>
+	static string allowedKeyValues = "ABCDEFGHIJKLMNOPQRSTUVWXYZ:";
+	static string downloadAdress = "http://myAwsomeDownloadAdress/";
+	static string uploadAdress = "http://myAwsomeUploadAdress";
+
+	static MonoBehaviour callerScript;
+
+	/// <summary>
+	/// Runs on first use of the class and creates the coroutine host.
+	/// </summary>
+	static CloudManager(){
+		GameObject Represenative = new GameObject ("CloudManagerRepresenter");
+		callerScript = Represenative.AddComponent<MonoBehaviour>();
+	}
+
+	/// UPLOAD METHODS
+
+	public static void UploadScene(int sceneId){
+		if (OnUploadStatusChanged != null) {
+			OnUploadStatusChanged (UploadStatus.Prepairing);
+				}
+		callerScript.StartCoroutine(UploadSceneCoroutine(sceneId));
+	}		
+
+	static IEnumerator UploadSceneCoroutine(int sceneId){
+
+		// first we gather our objects to upload
+		SceneInformation sceneInfo = DatabaseManager.loadAndSaveAcessObject.GetSceneInformation (sceneId);
+		// A non-empty serverSceneId means the scene was already uploaded, so it is reported and
+		// the upload stops.
+		if (!(sceneInfo.serverSceneId == String.Empty) && sceneInfo.serverSceneId != null) {
+			if (OnUploadStatusChanged != null) {
+				OnUploadStatusChanged (UploadStatus.SceneAlreadyUploaded);
+			}
+			yield break;
+		} // break here if this scene is already uploaded!
+		AlbumInformation albumInfo = DatabaseManager.loadAndSaveAcessObject.GetAlbumInformation (sceneInfo.Albumid);
+		InteractiveObjectInstance[] ObjectInstances = 
+				DatabaseManager.loadAndSaveAcessObject.ReadInteractiveObjectInstances (sceneId);
+		SceneSharingInformation sceneShareInfo = new SceneSharingInformation (sceneInfo,albumInfo,ObjectInstances);
+		string sharedSceneInfo = JsonWriter.Serialize (sceneShareInfo);
+		Debug.Log (sharedSceneInfo);
+
+		// prepare the wwwform with the files to send
+		WWWForm form = new WWWForm ();
+		form.AddField ("sharedSceneData", sharedSceneInfo);
+		form.AddBinaryData ("AlbumBackground", 
+				File.ReadAllBytes (FileManager.savePath + sceneInfo.Albumid.ToString () + "/AlbumBackground.jpg"),
+				"AlbumBackground.jpg", "image/jpeg");
+		form.AddBinaryData ("SceneImage", 
+				File.ReadAllBytes (FileManager.savePath + sceneInfo.Albumid.ToString () + "/Scene" 
+						+ sceneInfo.Sceneid.ToString () + "/SceneImage.jpg"),
+				"SceneImage.jpg", "image/jpeg");
+		// add a signature of the json as header
+		form.headers.Add ("signature",MD5Hasher.GetSignature(sharedSceneInfo));
+
+		// now we can start the upload
+		if (OnUploadStatusChanged != null) {
+			OnUploadStatusChanged (UploadStatus.Uploading);
+		}
+	}
+
+	/// <summary>
+	/// If parsing fails, UploadFailed is reported and the database is left unchanged.
+	/// </summary>
+	public static void UploadResponse(string responseString, SceneSharingInformation sceneShareInfo){
+		UploadResponse uploadResponse;
+		try{
+			uploadResponse = JsonReader.Deserialize<UploadResponse>(responseString);
+		}catch(Exception e){
+			Debug.Log (e);
+			if (OnUploadStatusChanged != null) {
+				OnUploadStatusChanged (UploadStatus.UploadFailed);
+			}
+			return;
+		}
+
+		// The album's server id is stored only when the album does not have one yet.
+		if(sceneShareInfo.albumInfo.serverAlbumId == String.Empty || sceneShareInfo.albumInfo.serverAlbumId == null){
+			DatabaseManager.loadAndSaveAcessObject.UpdateAblumServerId(sceneShareInfo.albumInfo.Albumid,
+																	   uploadResponse.serverAlbumId);
+		}	
+		DatabaseManager.loadAndSaveAcessObject.UpdateAblumServerId(sceneShareInfo.sceneInfo.Sceneid,
+																   uploadResponse.serverSceneId);
+
+		if (OnUploadStatusChanged != null) {
+			OnUploadStatusChanged (UploadStatus.UploadDone);
+		}
+	}
+
+	/// DOWNLOAD METHODS
+
+	public static void DownloadScene(string key){
+
+		// first we check if the key is an allowed one
+		if (OnDownloadStatusChanged != null) {
+			OnDownloadStatusChanged (DownloadStatus.Prepairing);
+				}
+		bool hasErrors = false;
+		if (key.Length != 6) {
+			hasErrors = true;
+		}
+		foreach (char c in key) {
+			if (0 > (allowedKeyValues.IndexOf (c))) {
+				hasErrors = true;break;
+			}
+		}
+		if (hasErrors) {
+			if (OnDownloadStatusChanged != null) {
+				OnDownloadStatusChanged (DownloadStatus.KeyError);
+			}
+			return;
+		}
+		// now we devide our serverkey
+		string albumkey = key.Substring (0, 2);
+		string sceneKey = key.Substring (4);
+		// place a check to see if our scene has already been downloaded
+		if (DatabaseManager.loadAndSaveAcessObject.FindSceneByServerId (sceneKey) != 0) {
+			if (OnDownloadStatusChanged != null) {
+				OnDownloadStatusChanged (DownloadStatus.SceneAlreadyPresent);
+			}
+			return;
+		}
+
+		// all's well so we start the downloader coroutine
+		callerScript.StartCoroutine (DownloadSceneCoroutine (albumkey, sceneKey));
+	}
+
+	/// <summary>
+	/// Fetches the JSON, then the album background only for an unknown album, then the scene image.
+	/// Any failure reports DownloadFailed and stops.
+	/// </summary>
+	static IEnumerator DownloadSceneCoroutine(string albumkey, string sceneKey){
+
+		// first lets get our json
+		WWW downloadWWW = new WWW(downloadAdress+albumkey+"/"+sceneKey+"/sceneData.json");
+		yield return downloadWWW;
+		if(downloadWWW.error != null){
+			if (OnDownloadStatusChanged != null) {
+				OnDownloadStatusChanged (DownloadStatus.DownloadFailed);
+			}
+			yield break;
+		}
+
+		// deserialisation and saving of special stuff
+		string downloadedJson = downloadWWW.text;
+		SceneSharingInformation sceneShareInfo;
+		try{
+			sceneShareInfo = JsonReader.Deserialize<SceneSharingInformation>(downloadedJson);
+		}catch(Exception e){
+			Debug.Log (e.Message);
+			if(OnDownloadStatusChanged != null){
+				OnDownloadStatusChanged(DownloadStatus.DownloadFailed);
+			}
+			yield break;
+		}
+		int localAlbumId = DatabaseManager.loadAndSaveAcessObject.FindAlbumByServerId(sceneShareInfo.albumInfo.serverAlbumId);
+		// New local ids are one above the last stored ids.
+		int localSceneId = DatabaseManager.loadAndSaveAcessObject.GetLastSceneId() + 1;
+
+		// second we need to determine if we allready have the album
+		if (localAlbumId == 0) {
+			downloadWWW = new WWW(downloadAdress+albumkey+"/AlbumBackground.jpg");
+			yield return downloadWWW;
+			if(downloadWWW.error != null){
+					if (OnDownloadStatusChanged != null) {
+							OnDownloadStatusChanged (DownloadStatus.DownloadFailed);
+					}
+					yield break;
+			}
+			localAlbumId = DatabaseManager.loadAndSaveAcessObject.GetLastAlbumId()+1;
+			// The album folder path is built from the new local album id.
+			File.WriteAllBytes(FileManager.savePath + localAlbumId.ToString()+"/AlbumBackground.jpg",downloadWWW.bytes);
+		} 
+		// now we have to get our image which does not depend on anything
+		downloadWWW = new WWW(downloadAdress+albumkey+"/"+sceneKey+"/SceneImage.jpg");
+		yield return downloadWWW;
+		if(downloadWWW.error != null){
+			if (OnDownloadStatusChanged != null) {
+				OnDownloadStatusChanged (DownloadStatus.DownloadFailed);
+			}
+			yield break;
+		}
+		File.WriteAllBytes (FileManager.savePath + localAlbumId.ToString () + "/" + localSceneId.ToString () + "/SceneImage.jpg",downloadWWW.bytes);
+	}
+}
