@@ -1,0 +1,73 @@
+// Stand-in for the device's input (not a Unity API): the host queues taps, drags, keys, acceleration and GPS here.
+namespace UnityEngine
+{
+	public static partial class Engine
+	{
+		public static Vector3 acceleration = new Vector3(0, 0, -1);
+		public static DeviceOrientation deviceOrientation = DeviceOrientation.LandscapeLeft;
+		/// <summary>The GPS position Input.location reports; null: no fix, the service never gets Running.</summary>
+		public static LocationInfo? location;
+
+		static bool Touches { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
+
+		static Input.Frame Queue(Vector2 gui, TouchPhase phase, int finger, Vector2 delta)
+		{
+			Vector2 p = new Vector2(gui.x, screenHeight - gui.y);
+			Input.Frame f = new Input.Frame { mouse = p, mouseDown = phase == TouchPhase.Began, mouseUp = phase == TouchPhase.Ended };
+			if (Touches) f.touches.Add(new Touch { fingerId = finger, tapCount = 1, position = p, deltaPosition = new Vector2(delta.x, -delta.y), deltaTime = frameStep, phase = phase });
+			Input.queue.Enqueue(f);
+			return f;
+		}
+
+		/// <summary>A tap at GUI coordinates (top-left origin): touch Began / mouse down on one frame, Ended / mouse up and the GUI click on the next.</summary>
+		public static void Tap(float x, float y)
+		{
+			Vector2 p = new Vector2(x, y);
+			Queue(p, TouchPhase.Began, 0, Vector2.zero);
+			Queue(p, TouchPhase.Ended, 0, Vector2.zero).guiClick = p;
+		}
+
+		/// <summary>A drag in GUI coordinates: Began at (x1,y1), Moved over steps frames, Ended at (x2,y2); gives no GUI click.</summary>
+		public static void Drag(float x1, float y1, float x2, float y2, int steps = 10)
+		{
+			Vector2 a = new Vector2(x1, y1), b = new Vector2(x2, y2), last = a;
+			Queue(a, TouchPhase.Began, 0, Vector2.zero);
+			for (int i = 1; i <= steps; i++)
+			{
+				Vector2 p = a + (b - a) * ((float)i / steps);
+				Queue(p, TouchPhase.Moved, 0, p - last);
+				last = p;
+			}
+			Queue(b, TouchPhase.Ended, 0, Vector2.zero);
+		}
+
+		/// <summary>Queues one frame holding exactly these touches (screen coordinates, bottom-left origin); the mouse follows the first.</summary>
+		public static void QueueTouches(params Touch[] touches)
+		{
+			Input.Frame f = new Input.Frame();
+			if (touches.Length > 0)
+			{
+				f.mouse = touches[0].position;
+				f.mouseDown = touches[0].phase == TouchPhase.Began;
+				f.mouseUp = touches[0].phase == TouchPhase.Ended || touches[0].phase == TouchPhase.Canceled;
+			}
+			if (Touches) f.touches.AddRange(touches);
+			Input.queue.Enqueue(f);
+		}
+
+		/// <summary>A key press: GetKeyDown (and GetKey) on one frame, GetKeyUp on the next.</summary>
+		public static void Key(KeyCode key)
+		{
+			Input.Frame down = new Input.Frame(), up = new Input.Frame();
+			down.keysDown.Add(key);
+			up.keysUp.Add(key);
+			Input.queue.Enqueue(down);
+			Input.queue.Enqueue(up);
+		}
+
+		public static void SetLocation(float latitude, float longitude)
+		{
+			location = new LocationInfo { latitude = latitude, longitude = longitude, horizontalAccuracy = 10, verticalAccuracy = 10 };
+		}
+	}
+}

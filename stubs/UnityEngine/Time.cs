@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.Time: the simulated clock the engine stand-in advances a fixed step per frame.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get { return (float)Engine.time; } }
+		public static float deltaTime { get { return Engine.frameStep; } }
+		public static float realtimeSinceStartup { get { return (float)Engine.time; } }
+		public static float timeSinceLevelLoad { get { return (float)(Engine.time - Engine.levelLoadTime); } }
+		public static int frameCount { get { return Engine.frameCount; } }
+	}
+}
