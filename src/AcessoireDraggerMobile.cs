@@ -32,7 +32,7 @@ public class AcessoireDraggerMobile : ObjectDraggerMobile
 
 		}
 	
-		if (myMoveBehaviour == MoveBehaviour.translate) {
+		if (myMoveBehaviour == MoveBehaviour.drag) {
 		
 			Ray camRay = camera.ScreenPointToRay (new Vector3 (fingerTouch1.x + dragCorrection.x, fingerTouch1.y + dragCorrection.y, 0));
 			float directionY = camRay.direction.y;

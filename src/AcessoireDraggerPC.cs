@@ -18,7 +18,7 @@ public class AcessoireDraggerPC : ObjectDraggerPC
 		}
 
 		Vector2 playerLookInput = new Vector2 (Mathf.Clamp (Input.mousePosition.x, 0.0f, Screen.width), Mathf.Clamp (Input.mousePosition.y, 0.0f, Screen.height));
-		if (myMoveBehaviour == MoveBehaviour.translate) {
+		if (myMoveBehaviour == MoveBehaviour.drag) {
 		
 			Ray camRay = camera.ScreenPointToRay (new Vector3 (playerLookInput.x + dragCorrection.x, playerLookInput.y + dragCorrection.y, 0));
 			float directionY = camRay.direction.y;

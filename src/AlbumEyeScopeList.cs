@@ -1,5 +1,4 @@
 using System;
-using TMMotion.Commands;
 using UnityEngine;
 
 public class AlbumEyeScopeList {

@@ -16,7 +16,7 @@ public class CameraControle : GUIPage {
 	private void Start() {
 		SetUpPage (false);
 		SetupPageHandlerButtons(false, true, false);
-		nm.NewScene(GUIPageToOpen.CameraScene, gameObject);
+		az.NewScene(GUIPageToOpen.CameraScene, gameObject, (Camera[])FindObjectsOfType(typeof(Camera)));
 
 		_imgPath = SaveManager.GetPhotoFolder() + "/AlbumBackground.jpg";
 		
@@ -79,7 +79,7 @@ public class CameraControle : GUIPage {
 		// starts.
 		yield return new WaitForEndOfFrame();
 		
-		nm.NewPage(GUIPageToOpen.loadingContent);
+		az.NewPage(GUIPageToOpen.loadingContent);
 		ActiveObjects.loading = LanguageManager.GetString("loadVisualizeScene");
 		
 		yield return new WaitForEndOfFrame();

@@ -32,7 +32,7 @@ public class FurnitureDraggerMobile : ObjectDraggerMobile
 			}
 		}
 	
-		if (myMoveBehaviour == MoveBehaviour.translate) {
+		if (myMoveBehaviour == MoveBehaviour.drag) {
 		
 			//kameraretning med middelpunkt af objektet
 			Ray camRay = camera.ScreenPointToRay (new Vector3 (fingerTouch1.x + dragCorrection.x, fingerTouch1.y + dragCorrection.y, 0));

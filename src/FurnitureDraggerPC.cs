@@ -16,7 +16,7 @@ public class FurnitureDraggerPC : ObjectDraggerPC
 		// The mouse position is clamped to the screen so that dragging past the window edge cannot
 		// produce extreme rays.
 		Vector2 playerLookInput = new Vector2 (Mathf.Clamp (Input.mousePosition.x, 0.0f, Screen.width), Mathf.Clamp (Input.mousePosition.y, 0.0f, Screen.height));
-		if (myMoveBehaviour == MoveBehaviour.translate) {
+		if (myMoveBehaviour == MoveBehaviour.drag) {
 			//kameraretning med middelpunkt af objektet
 			Ray camRay = camera.ScreenPointToRay (new Vector3 (playerLookInput.x + dragCorrection.x, playerLookInput.y + dragCorrection.y, 0));
 			float directionY = camRay.direction.y;

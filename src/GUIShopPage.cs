@@ -127,7 +127,7 @@ public class GUIShopPage : GUIPage
 	IEnumerator SwitchImages()
 	{
 		GuiActive = true;
-		int SwitchimgCounter = 0;
+		SwitchimgCounter = 0;
 		while (GuiActive) 
 		{
 			SwitchimgCounter ++;

@@ -1,5 +1,4 @@
 using System;
-using TMMotion.Commands;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
