@@ -78,10 +78,11 @@ static class Scenes
 		GameObject bar = Obj("UpdateBar"), prozent = Obj("Prozent");
 		TextMesh text = prozent.AddComponent<TextMesh>();
 		Add<WebUpdateManager>(managers, "UpdateBarCube", bar, "ProzentText", text, "useInTestmode", false);
-		GameObject quality = Obj("QualityManager"), copy = Obj("CopyDefaultContent");
-		Add<QualityManager>(quality);
+		// QualityManager follows GUI_Handler's page counter, so it lives on its persistent object.
+		Add<QualityManager>(managers);
+		GameObject copy = Obj("CopyDefaultContent");
 		Add<CopyDefaultContent>(copy);
-		Activate(MainCamera(new Vector3(0, 0, -10), Vector3.zero).gameObject, bar, prozent, managers, quality, copy);
+		Activate(MainCamera(new Vector3(0, 0, -10), Vector3.zero).gameObject, bar, prozent, managers, copy);
 	}
 
 	public static void MainMenu()

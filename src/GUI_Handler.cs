@@ -464,7 +464,7 @@ public class GUI_Handler : MonoBehaviour
 					// remove from list
 					lastPage.RemoveAt(i);
 					// activate other pages
-					lastPage[0].pageObject.SendMessage("GUIActivate", 0);
+					lastPage[0].pageObject.SendMessage("GUIActivate", 0, SendMessageOptions.RequireReceiver);
 					
 					Destroy(sendingObject);
 					break;

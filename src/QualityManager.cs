@@ -28,6 +28,11 @@ public class QualityManager : MonoBehaviour {
 				QualitySettings.antiAliasing = 2;
 				break;
 		}
+		GUI_Handler.OnPageCounterChanged += ChangePageCounter;
+	}
+
+	void OnDestroy() {
+		GUI_Handler.OnPageCounterChanged -= ChangePageCounter;
 	}
 
 	void ChangePageCounter(int getCounter) {

@@ -123,7 +123,7 @@ public class SaveManager : MonoBehaviour {
             callerScript.StartCoroutine(ScreenShotManager.TakeScreenshot(_sceneCamera, Screen.width, Screen.height, FileManager.savePath + AlbumName + "/" + SceneName, false));
             CreateNewAlbum();
             SaveSceneDatabase(true);
-            openScene++;
+            if(InstantiateManager.objectList.Count > 0) openScene++;
             isNewPicture = false;
         }
 
