@@ -56,6 +56,8 @@ namespace UnityEngine
 		/// <summary>Forgets every object, scene, pending input and static engine state (between tests); settings go back to their defaults.</summary>
 		public static void Reset()
 		{
+			// the last run's objects get OnDestroy, as when the player quits, so they leave the app's static events
+			foreach (var g in SceneObjects()) if (g.transform.parent == null) DestroyNow(g);
 			foreach (var g in objects)
 			{
 				g.destroyed = true;
