@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 using UnityEngine;
 
@@ -40,14 +42,15 @@ public static class HostApp
 		Engine.platform = s.platform;
 		Engine.systemLanguage = s.language;
 		Engine.onLog = s.verbose ? (Action<string>)Console.Error.WriteLine : null;
+		CameraPlugin.Engine_hasCamera = s.camera;
+		CameraPlugin.Engine_photoFile = s.photo == null ? null : Path.GetFullPath(s.photo);
+		ResetApp();
 
 		WebUpdateManager.updateAdress = s.backend + "apibackend.php";
 		WebUpdateManager.webImageAddress = s.backend + "images/";
 		WebUpdateManager.webAssetAddress = s.backend + "AssetBundles/";
 		WebUpdateManager.webSceneSaveAddress = s.backend;
 		NewsLoader.newsServerAdress = s.backend + "news";
-		CameraPlugin.Engine_hasCamera = s.camera;
-		CameraPlugin.Engine_photoFile = s.photo == null ? null : Path.GetFullPath(s.photo);
 
 		Engine.RegisterScene("Boot", Scenes.Boot);
 		Engine.RegisterScene("MainMenu_Phone", Scenes.MainMenu);
@@ -60,6 +63,24 @@ public static class HostApp
 			return Application.loadedLevelName == "MainMenu_Phone" && h != null && h.openPages != null && h.openPages.Count > 0;
 		}, 20f);
 		Engine.RunSeconds(1.5f);
+	}
+
+	/// <summary>A start is a new process for the app: the static fields of its scripts (paths, database accessors, events, caches) start over.</summary>
+	static void ResetApp()
+	{
+		foreach (Type t in typeof(GUI_Handler).Assembly.GetTypes())
+		{
+			if (t.ContainsGenericParameters) continue;
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			if (t.TypeInitializer == null) continue;
+			// ConstructorInfo.Invoke does not run a static constructor a second time; a call from IL does
+			DynamicMethod init = new DynamicMethod("init", null, Type.EmptyTypes, t.Module, true);
+			ILGenerator il = init.GetILGenerator();
+			il.Emit(OpCodes.Call, t.TypeInitializer);
+			il.Emit(OpCodes.Ret);
+			((Action)init.CreateDelegate(typeof(Action)))();
+		}
 	}
 
 	/// <summary>Runs one command line, then about 1.5 simulated seconds, and returns what is shown.</summary>

@@ -15,7 +15,7 @@ public class ImageBundleDownload {
 		
 		string localFile = FileManager.imagePath + imageBundleInformation.relativeImageBundlePath;
 		
-		if(imageBundleInformation.forceLocal || (!FileManager.isImageBundleVersionNewer(imageBundleInformation) && File.Exists(localFile))) {
+		if(imageBundleInformation.forceLocal || !FileManager.isImageBundleVersionNewer(imageBundleInformation)) {
 			if(File.Exists(localFile))
 				imageBundleInformation.asset = AssetBundle.CreateFromFile(localFile);
 		} else {

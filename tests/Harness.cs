@@ -58,22 +58,13 @@ public static class Harness
 	{
 		HostSettings s = new HostSettings { backend = Backend, data = TempFolder() };
 		if (change != null) change(s);
-		Fresh();
-		Engine.platform = s.platform;
-		CameraPlugin.Engine_hasCamera = s.camera;
-		Classify(s.width, s.height, s.dpi);
 		HostApp.Start(s);
 		return s;
 	}
 
-	public static void SetStatic(Type type, string field, object value)
-	{
-		type.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
-	}
-
 	/// <summary>
-	/// Runs DeviceProperties' static constructor again for that screen, as a new process would: TypeInitializer.Invoke
-	/// does not run it a second time, a call from IL does. It sets isTablet only for tablets.
+	/// Runs DeviceProperties' static constructor again for that screen (HostApp.Start does it for every start):
+	/// TypeInitializer.Invoke does not run it a second time, a call from IL does. It sets isTablet only for tablets.
 	/// </summary>
 	public static void Classify(int width, int height, float dpi)
 	{
@@ -86,24 +77,6 @@ public static class Harness
 		il.Emit(OpCodes.Call, typeof(DeviceProperties).TypeInitializer);
 		il.Emit(OpCodes.Ret);
 		m.Invoke(null, null);
-	}
-
-	/// <summary>
-	/// A device starts a new process for each run; here src's static state outlives a test, so it is put back
-	/// as at a first start: NewsLoader's cache time (real Unix seconds), LocationFinder's last search time (the
-	/// simulated clock starts at 0 again) and its listeners, FileManager's paths and DatabaseManager's
-	/// accessors (else they keep the first test's data folder).
-	/// </summary>
-	static void Fresh()
-	{
-		SetStatic(typeof(NewsLoader), "newsTime", 0.0);
-		SetStatic(typeof(LocationFinder), "locationTimestamp", -300f);
-		SetStatic(typeof(LocationFinder), "OnLocationFound", null);
-		// FileManager's static constructor makes its folders under persistentDataPath: not the root
-		if (Engine.persistentDataPath == "") Engine.persistentDataPath = TempFolder();
-		foreach (string f in new[] { "_documentPath", "_assetPath", "_savePath", "_imagePath" }) SetStatic(typeof(FileManager), f, "");
-		SetStatic(typeof(DatabaseManager), "_productNavigationShopAcess", null);
-		SetStatic(typeof(DatabaseManager), "_loadAndSaveAcessObject", null);
 	}
 
 	/// <summary>Runs the commands one after another and returns what the last one showed.</summary>
