@@ -196,13 +196,13 @@ public class GUISceneInfoPage : GUIPage {
 		if(Application.loadedLevelName == "MainMenu_Phone")
 		{
 			
-			// While the send menu is open, a release inside the image area closes it and all other
-			// touch handling is skipped.
+			// While the send menu is open, a release inside the image area (not on the mail button
+			// drawn over it) closes it and all other touch handling is skipped.
 			if(sendMenu)
 			{
 				if(Input.GetMouseButtonUp(0))
 				{
-					if(sceneImageRect.Contains(Input.mousePosition))
+					if(sceneImageRect.Contains(Input.mousePosition) && !sendButtonMailRect.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)))
 						sendMenu = false;
 				}
 				return;

@@ -14,16 +14,12 @@ public static class ScreenShotManager {
 
 	/// <summary>
 	/// withObjects false is the shot of a new album's empty scene (the bare photo): it leaves the
-	/// placed objects out and is rendered at once. SaveManager subscribes its handler once per shot and
-	/// starts both shots in one frame; raised together at the end of that frame, the first would reach
-	/// both subscriptions. The furnished shot waits for the end of the frame. savePath is handed on
-	/// unchanged, SaveManager tells its shots apart by it.
+	/// placed objects out. SaveManager subscribes its handler once per shot and starts both shots in
+	/// one frame; raised together, the first would reach both subscriptions, so each shot is rendered
+	/// and raised at once. Its images are then written before SaveManager checks them and reports
+	/// status 2. savePath is handed on unchanged, SaveManager tells its shots apart by it.
 	/// </summary>
 	public static IEnumerator TakeScreenshot(Camera cam, int width, int height, string savePath, bool withObjects) {
-		if(withObjects) {
-			yield return new WaitForEndOfFrame();
-		}
-
 		List<Renderer> hidden = new List<Renderer>();
 		if(!withObjects) {
 			foreach(GameObject placedObject in InstantiateManager.objectList) {
@@ -54,5 +50,6 @@ public static class ScreenShotManager {
 		}
 
 		if(OnScreenshotDone != null) OnScreenshotDone(tex, savePath);
+		yield break;
 	}
 }
