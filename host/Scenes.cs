@@ -119,13 +119,16 @@ static class Scenes
 		light.transform.eulerAngles = new Vector3(50, -30, 0);
 		light.AddComponent<Light>();
 		light.AddComponent<RecolorLight>();
-		GameObject tooltip = Obj("GUIToolTip"), input = Obj("InputManager"), save = Obj("SaveManager"), spawn = Obj("InstantiateManager"), menu = Obj("FurnitureMenu");
-		Add<GUIToolTip>(tooltip);
+		GameObject input = Obj("InputManager"), save = Obj("SaveManager"), spawn = Obj("InstantiateManager"), menu = Obj("FurnitureMenu");
 		input.AddComponent<ObjectDraggerManagerMobile>();
 		if (Engine.platform != RuntimePlatform.Android && Engine.platform != RuntimePlatform.IPhonePlayer) input.AddComponent<ObjectDraggerManagerPC>();
 		Add<SaveManager>(save, "SceneCamera", cam, "Android_AAShader", new Shader(), "iOS_AAShader", new Shader());
 		Add<InstantiateManager>(spawn, "ScaleObject", scale);
 		Add<GUIFurnitureMenu>(menu, "ScaleObject", scale);
-		Activate(cam.gameObject, plane, scale, light, tooltip, input, save, spawn, menu);
+		// The tooltip shares the base menu's object: GUI_Handler deactivates and reactivates that object and sends
+		// it GUIActivate when the pages over it close, which the tooltip needs after its info button.
+		Add<GUIToolTip>(menu);
+		// InstantiateManager's Awake looks the tooltip up, so the menu is active first.
+		Activate(cam.gameObject, plane, scale, light, input, save, menu, spawn);
 	}
 }
