@@ -51,6 +51,8 @@ public static class HostApp
 		WebUpdateManager.webAssetAddress = s.backend + "AssetBundles/";
 		WebUpdateManager.webSceneSaveAddress = s.backend;
 		NewsLoader.newsServerAdress = s.backend + "news";
+		CloudManager.downloadAdress = s.backend + "scenes/";
+		CloudManager.uploadAdress = s.backend + "upload";
 
 		Engine.RegisterScene("Boot", Scenes.Boot);
 		Engine.RegisterScene("MainMenu_Phone", Scenes.MainMenu);

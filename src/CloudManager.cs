@@ -31,8 +31,8 @@ public static class CloudManager {
 	/// A valid key is exactly 6 characters, each an uppercase letter or a colon.
 	/// </summary>
 	static string allowedKeyValues = "ABCDEFGHIJKLMNOPQRSTUVWXYZ:";
-	static string downloadAdress = "http://myAwsomeDownloadAdress/";
-	static string uploadAdress = "http://myAwsomeUploadAdress";
+	public static string downloadAdress = "http://myAwsomeDownloadAdress/";
+	public static string uploadAdress = "http://myAwsomeUploadAdress";
 
 	static MonoBehaviour callerScript;
 
@@ -42,6 +42,7 @@ public static class CloudManager {
 	static CloudManager(){
 		GameObject Represenative = new GameObject ("CloudManagerRepresenter");
 		callerScript = Represenative.AddComponent<MonoBehaviour>();
+		GameObject.DontDestroyOnLoad (Represenative);
 	}
 
 	/// UPLOAD METHODS
@@ -89,6 +90,15 @@ public static class CloudManager {
 		if (OnUploadStatusChanged != null) {
 			OnUploadStatusChanged (UploadStatus.Uploading);
 		}
+		WWW uploadWWW = new WWW (uploadAdress, form);
+		yield return uploadWWW;
+		if (uploadWWW.error != null) {
+			if (OnUploadStatusChanged != null) {
+				OnUploadStatusChanged (UploadStatus.UploadFailed);
+			}
+			yield break;
+		}
+		UploadResponse (uploadWWW.text, sceneShareInfo);
 	}
 
 	/// <summary>
@@ -111,7 +121,7 @@ public static class CloudManager {
 			DatabaseManager.loadAndSaveAcessObject.UpdateAblumServerId(sceneShareInfo.albumInfo.Albumid,
 																	   uploadResponse.serverAlbumId);
 		}	
-		DatabaseManager.loadAndSaveAcessObject.UpdateAblumServerId(sceneShareInfo.sceneInfo.Sceneid,
+		DatabaseManager.loadAndSaveAcessObject.UpdateSceneServerId(sceneShareInfo.sceneInfo.Sceneid,
 																   uploadResponse.serverSceneId);
 
 		if (OnUploadStatusChanged != null) {
@@ -201,7 +211,10 @@ public static class CloudManager {
 			}
 			localAlbumId = DatabaseManager.loadAndSaveAcessObject.GetLastAlbumId()+1;
 			// The album folder path is built from the new local album id.
+			Directory.CreateDirectory(FileManager.savePath + localAlbumId.ToString());
 			File.WriteAllBytes(FileManager.savePath + localAlbumId.ToString()+"/AlbumBackground.jpg",downloadWWW.bytes);
+			DatabaseManager.loadAndSaveAcessObject.CreateNewAlbum(sceneShareInfo.albumInfo.DateTime, sceneShareInfo.albumInfo.Deletable);
+			DatabaseManager.loadAndSaveAcessObject.UpdateAblumServerId(localAlbumId, sceneShareInfo.albumInfo.serverAlbumId);
 		} 
 		// now we have to get our image which does not depend on anything
 		downloadWWW = new WWW(downloadAdress+albumkey+"/"+sceneKey+"/SceneImage.jpg");
@@ -212,6 +225,20 @@ public static class CloudManager {
 			}
 			yield break;
 		}
-		File.WriteAllBytes (FileManager.savePath + localAlbumId.ToString () + "/" + localSceneId.ToString () + "/SceneImage.jpg",downloadWWW.bytes);
+		Directory.CreateDirectory (FileManager.savePath + localAlbumId.ToString () + "/Scene" + localSceneId.ToString ());
+		File.WriteAllBytes (FileManager.savePath + localAlbumId.ToString () + "/Scene" + localSceneId.ToString () + "/SceneImage.jpg",downloadWWW.bytes);
+		// the album list shows every scene by its ThumbImage.jpg, made here as SaveManager makes it
+		File.WriteAllBytes (FileManager.savePath + localAlbumId.ToString () + "/Scene" + localSceneId.ToString () + "/ThumbImage.jpg",
+		                    ImageUtil.ResizeAndEncodeToJPEG (downloadWWW.texture, DeviceProperties.isTablet ? 256 : 150, DeviceProperties.isTablet ? 256 : 150, ScaleMode.ScaleAndCrop));
+		SceneInformation sceneInfo = sceneShareInfo.sceneInfo;
+		DatabaseManager.loadAndSaveAcessObject.CreateNewSceneId (localAlbumId, sceneInfo.isEmptyScene, sceneInfo.SceneScale, sceneInfo.acellerometerValues, sceneInfo.DateTime);
+		DatabaseManager.loadAndSaveAcessObject.UpdateSceneServerId (localSceneId, sceneKey);
+		foreach (InteractiveObjectInstance instance in sceneShareInfo.ObjectInstances) {
+			DatabaseManager.loadAndSaveAcessObject.CreateInteractiveObjectInstance (localSceneId, instance.ProductId + "_" + instance.subId,
+																				   instance.position, instance.rotation, instance.MaterialId);
+		}
+		if (OnDownloadStatusChanged != null) {
+			OnDownloadStatusChanged (DownloadStatus.DownloadDone);
+		}
 	}
 }

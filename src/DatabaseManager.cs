@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Data.SQLite;
 
 /// <summary>
-/// Static access to the content database (VizmyroomLocal.db, copied by CopyDefaultContent) and the
+/// Static access to the content database (the file CopyDefaultContent copies) and the
 /// save database (saveData/Save.db). Both accessors are created on first use, after the copy.
 /// </summary>
 public static class DatabaseManager {

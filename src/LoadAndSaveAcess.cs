@@ -181,6 +181,10 @@ public class LoadAndSaveAcess {
 		Execute("DELETE FROM SaveInteractiveObject WHERE Sceneid = @p0; DELETE FROM SaveScene WHERE Sceneid = @p0;", sceneId);
 	}
 
+	public void UpdateSceneServerId(int sceneId, string serverSceneId) {
+		Execute("UPDATE SaveScene SET serverSceneId = @p1 WHERE Sceneid = @p0;", sceneId, serverSceneId);
+	}
+
 	public int FindSceneByServerId(string serverSceneId) {
 		return ReadId("SELECT Sceneid FROM SaveScene WHERE serverSceneId = @p0;", serverSceneId);
 	}

@@ -115,7 +115,8 @@ static class Program {
 	}
 
 	// POST /upload: checks the signature of sharedSceneData, gives the scene (and a new album) a
-	// two-letter server id and stores the JSON and both images under scenes/<album>/<scene>/.
+	// two-letter server id (a scene's is unique over all albums: the app finds a scene by it alone)
+	// and stores the JSON and both images under scenes/<album>/<scene>/.
 	static byte[] Upload(HttpListenerRequest request, out int status) {
 		MemoryStream ms = new MemoryStream();
 		request.InputStream.CopyTo(ms);
@@ -131,10 +132,10 @@ static class Program {
 		lock (uploadLock) {
 			albumId = (string)scene["albumInfo"]["serverAlbumId"];
 			if (string.IsNullOrEmpty(albumId) || albumId.Length != 2 || !albumId.All(char.IsAsciiLetterUpper) || !Directory.Exists(Path.Combine(scenes, albumId)))
-				albumId = FreeId(scenes);
+				albumId = FreeId(id => Directory.Exists(Path.Combine(scenes, id)));
 			string albumFolder = Path.Combine(scenes, albumId);
 			Directory.CreateDirectory(albumFolder);
-			sceneId = FreeId(albumFolder);
+			sceneId = FreeId(id => Directory.GetDirectories(scenes).Any(a => Directory.Exists(Path.Combine(a, id))));
 			Directory.CreateDirectory(Path.Combine(albumFolder, sceneId));
 			scene["albumInfo"]["serverAlbumId"] = albumId;
 			scene["sceneInfo"]["serverSceneId"] = sceneId;
@@ -147,11 +148,11 @@ static class Program {
 		return Encoding.UTF8.GetBytes(answer.ToJsonString());
 	}
 
-	// First two-letter id (AA, AB, ...) with no folder in the given folder.
-	static string FreeId(string folder) {
+	// First two-letter id (AA, AB, ...) not taken.
+	static string FreeId(Func<string, bool> taken) {
 		for (int i = 0; i < 26 * 26; i++) {
 			string id = "" + (char)('A' + i / 26) + (char)('A' + i % 26);
-			if (!Directory.Exists(Path.Combine(folder, id))) return id;
+			if (!taken(id)) return id;
 		}
 		throw new InvalidOperationException("No free id");
 	}
