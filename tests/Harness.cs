@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -18,8 +19,14 @@ public static class Harness
 	static string url;
 	public static readonly string Output = AppContext.BaseDirectory;
 
+	static readonly string runFolder = Path.Combine(Path.GetTempPath(), "fc-tests-" + Environment.ProcessId);
+
 	static Harness()
 	{
+		// the test host may end without ProcessExit: the folders of runs whose process is gone are removed here
+		foreach (string dir in Directory.GetDirectories(Path.GetTempPath(), "fc-tests-*"))
+			try { Process.GetProcessById(int.Parse(dir.Substring(dir.LastIndexOf('-') + 1))); }
+			catch (ArgumentException) { try { Directory.Delete(dir, true); } catch (Exception) { } }
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 	}
@@ -46,11 +53,18 @@ public static class Harness
 		return "http://127.0.0.1:" + port + "/";
 	}
 
+	/// <summary>A new folder below this run's temporary folder, which the next run removes.</summary>
 	public static string TempFolder()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "fc-tests", Guid.NewGuid().ToString("N"));
+		string dir = Path.Combine(runFolder, Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		return dir;
+	}
+
+	/// <summary>The content database CopyDefaultContent writes: the one database at the top of the data folder.</summary>
+	public static string ContentDatabase(string dataFolder)
+	{
+		return Directory.GetFiles(dataFolder, "*.db").Single();
 	}
 
 	/// <summary>Starts the program on a fresh data folder and runs it to the main menu.</summary>

@@ -22,7 +22,7 @@ public class StartTests
 		Assert.Contains("Scene MainMenu_Phone", shown);
 		foreach (string button in new[] { "Katalog", "Inspiration", "Visualisieren", "Händler" })
 			Assert.Contains("Button \"" + button + "\"", shown);
-		string db = Path.Combine(s.data, "VizmyroomLocal.db");
+		string db = Harness.ContentDatabase(s.data);
 		Assert.Equal(4, Count(db, "ProductList"));
 		Assert.Equal(3, Count(db, "ShopList"));
 		Assert.Equal(9, Count(db, "navigation_info"));

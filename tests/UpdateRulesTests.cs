@@ -13,7 +13,7 @@ public class UpdateRulesTests
 
 	static string Counts(string data)
 	{
-		using (SQLiteConnection con = new SQLiteConnection("Data Source=" + Path.Combine(data, "VizmyroomLocal.db")))
+		using (SQLiteConnection con = new SQLiteConnection("Data Source=" + Harness.ContentDatabase(data)))
 		{
 			con.Open();
 			return string.Join(",", tables.Select(t => new SQLiteCommand("SELECT COUNT(*) FROM " + t, con).ExecuteScalar()));
