@@ -3,7 +3,7 @@ using System.Collections;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -34,24 +34,22 @@ public class UpdateRulesTests
 		Assert.Equal(valid, helper.signature == MD5Hasher.GetSignature(helper.data));
 	}
 
-	// The backend's replies as WebUpdateManager reads them: signed data, counts and values as strings.
+	// WebUpdateManager reads objects as IDictionary, arrays as object[] and every count and value as a
+	// string; a reply of another shape stores nothing, as the table is cleared before it is read.
 	[Theory]
-	[InlineData("products", "products")]
-	[InlineData("designersandshops", "designers,shops")]
-	[InlineData("navigation", "navigationinfos,navigationproducts")]
-	public void BackendRepliesHaveTheShapesTheUpdateReads(string action, string lists)
+	[InlineData("\"1\"", "\"7\"", 1)]
+	[InlineData("1", "\"7\"", 0)]
+	[InlineData("\"1\"", "7", 0)]
+	public void ProductsAreReadFromStringsOnly(string count, string id, int rows)
 	{
-		string reply = new HttpClient().GetStringAsync(Harness.Backend + "apibackend.php?action=" + action).Result;
-		JsonHelper helper = new JsonHelper(reply);
-		Assert.Equal(helper.signature, MD5Hasher.GetSignature(helper.data));
-		IDictionary data = (IDictionary)helper.table["data"];
-		foreach (string list in lists.Split(','))
-		{
-			object[] rows = (object[])data[list];
-			Assert.Equal(rows.Length, int.Parse((string)data[list + "_count"]));
-			foreach (IDictionary row in rows)
-				foreach (object value in row.Values) Assert.IsType<string>(value);
-		}
+		HostSettings s = Harness.Start();
+		string reply = "{\"data\":{\"products_count\":" + count + ",\"products\":[{\"ID_intern\":" + id +
+			",\"product_activated\":\"1\",\"modell_version\":\"0\",\"image_version\":\"0\"}]}}";
+		WebUpdateManager update = new GameObject("update").AddComponent<WebUpdateManager>();
+		bool read = (bool)typeof(WebUpdateManager).GetMethod("CreateProductObject", BindingFlags.NonPublic | BindingFlags.Instance)
+			.Invoke(update, new object[] { JsonFx.Json.JsonReader.Deserialize<Hashtable>(reply) });
+		Assert.Equal(rows == 1, read);
+		Assert.StartsWith(rows + ",", Counts(s.data));
 	}
 
 	// The stored version text beside a download, the asked version, whether that one is newer.
