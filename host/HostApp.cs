@@ -75,14 +75,18 @@ public static class HostApp
 			if (t.ContainsGenericParameters) continue;
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-			if (t.TypeInitializer == null) continue;
-			// ConstructorInfo.Invoke does not run a static constructor a second time; a call from IL does
-			DynamicMethod init = new DynamicMethod("init", null, Type.EmptyTypes, t.Module, true);
-			ILGenerator il = init.GetILGenerator();
-			il.Emit(OpCodes.Call, t.TypeInitializer);
-			il.Emit(OpCodes.Ret);
-			((Action)init.CreateDelegate(typeof(Action)))();
+			if (t.TypeInitializer != null) RunTypeInitializer(t);
 		}
+	}
+
+	/// <summary>Runs a type's static constructor again: ConstructorInfo.Invoke does not run it a second time, a call from IL does.</summary>
+	public static void RunTypeInitializer(Type t)
+	{
+		DynamicMethod init = new DynamicMethod("init", null, Type.EmptyTypes, t.Module, true);
+		ILGenerator il = init.GetILGenerator();
+		il.Emit(OpCodes.Call, t.TypeInitializer);
+		il.Emit(OpCodes.Ret);
+		((Action)init.CreateDelegate(typeof(Action)))();
 	}
 
 	/// <summary>Runs one command line, then about 1.5 simulated seconds, and returns what is shown.</summary>

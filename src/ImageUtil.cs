@@ -11,7 +11,7 @@ public static class ImageUtil {
 
 	/// <summary>
 	/// StretchToFill maps the whole image onto the target, ScaleAndCrop fills the target and cuts the
-	/// overflow off evenly on both sides, ScaleToFit shows the whole image with black bars.
+	/// overflow off evenly on both sides.
 	/// </summary>
 	public static byte[] ResizeAndEncodeToJPEG(Texture2D src, int width, int height, ScaleMode mode) {
 		// Part of the source width and height one target row and column cover, centred on 0.5.
@@ -20,7 +20,7 @@ public static class ImageUtil {
 		if(mode != ScaleMode.StretchToFill) {
 			float scaleX = (float)width / src.width;
 			float scaleY = (float)height / src.height;
-			float scale = mode == ScaleMode.ScaleAndCrop ? Mathf.Max(scaleX, scaleY) : Mathf.Min(scaleX, scaleY);
+			float scale = Mathf.Max(scaleX, scaleY);
 			partX = scaleX / scale;
 			partY = scaleY / scale;
 		}
@@ -31,11 +31,7 @@ public static class ImageUtil {
 			float v = 0.5f + ((y + 0.5f) / height - 0.5f) * partY;
 			for(int x = 0; x < width; x++) {
 				float u = 0.5f + ((x + 0.5f) / width - 0.5f) * partX;
-				if(u < 0 || u > 1 || v < 0 || v > 1) {
-					pixels[y * width + x] = Color.black;
-				} else {
-					pixels[y * width + x] = Bilinear(source, src.width, src.height, u * src.width - 0.5f, v * src.height - 0.5f);
-				}
+				pixels[y * width + x] = Bilinear(source, src.width, src.height, u * src.width - 0.5f, v * src.height - 0.5f);
 			}
 		}
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using System.Data;
 using System.Data.SQLite;
 
 /// <summary>

@@ -14,7 +14,7 @@ public static class ObjectDraggerInfo
 	public const int markerLayer = 9;
 	// Holds the layer index 8 of the model pieces, not a bit mask: the callers shift it themselves (1 << value).
 	public static LayerMask InteractiveObjectLayer = 8;
-	// No texture of that kind is in Resources, so the scene sets it; without one the ring is drawn untextured.
+	// No texture of that kind is in Resources and none is set, so the ring is drawn untextured.
 	public static Texture markerTexture;
 	// Velocity per unit of distance to the finger: at Unity's 0.02 s physics step the accessory's snap
 	// pull (speed * 10) closes its gap in one step, and a drag covers most of its way in half a second.

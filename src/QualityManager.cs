@@ -31,10 +31,6 @@ public class QualityManager : MonoBehaviour {
 		GUI_Handler.OnPageCounterChanged += ChangePageCounter;
 	}
 
-	void OnDestroy() {
-		GUI_Handler.OnPageCounterChanged -= ChangePageCounter;
-	}
-
 	void ChangePageCounter(int getCounter) {
 			pageCounter = getCounter;
 			DecideQuality();

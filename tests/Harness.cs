@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -76,21 +74,14 @@ public static class Harness
 		return s;
 	}
 
-	/// <summary>
-	/// Runs DeviceProperties' static constructor again for that screen (HostApp.Start does it for every start):
-	/// TypeInitializer.Invoke does not run it a second time, a call from IL does. It sets isTablet only for tablets.
-	/// </summary>
+	/// <summary>Classifies the device again for that screen, as a new process would (HostApp.Start does it for every start); it sets isTablet only for tablets.</summary>
 	public static void Classify(int width, int height, float dpi)
 	{
 		Engine.screenWidth = width;
 		Engine.screenHeight = height;
 		Engine.dpi = dpi;
 		DeviceProperties.isTablet = false;
-		DynamicMethod m = new DynamicMethod("cctor", null, Type.EmptyTypes, typeof(DeviceProperties).Module, true);
-		ILGenerator il = m.GetILGenerator();
-		il.Emit(OpCodes.Call, typeof(DeviceProperties).TypeInitializer);
-		il.Emit(OpCodes.Ret);
-		m.Invoke(null, null);
+		HostApp.RunTypeInitializer(typeof(DeviceProperties));
 	}
 
 	/// <summary>Runs the commands one after another and returns what the last one showed.</summary>
