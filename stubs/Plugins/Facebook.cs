@@ -3,9 +3,7 @@ using System;
 
 public static class FacebookAndroid
 {
-	public static string appId;
-
-	public static void init(string appId) { FacebookAndroid.appId = appId; }
+	public static void init(string appId) { }
 
 	public static void showPostMessageDialogWithOptions(string link, string linkName, string picture, string caption)
 	{

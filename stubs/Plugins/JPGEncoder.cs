@@ -10,7 +10,6 @@ namespace JPGEncoding
 	{
 		public delegate void EncodedEventHandler(JPGEncoder sender, byte[] imagebytes);
 
-		public bool isDone;
 		public string savePath;
 		byte[] bytes;
 
@@ -18,15 +17,9 @@ namespace JPGEncoding
 		public JPGEncoder(Texture2D texture, float quality)
 		{
 			bytes = Encode(texture.Engine_RGBA, texture.width, texture.height, true, quality);
-			isDone = true;
 		}
 
-		// The script encodes on a thread and raises this when done; here it is done already, so a handler is called as it is added.
-		public event EncodedEventHandler OnEncodingFinished
-		{
-			add { value(this, bytes); }
-			remove { }
-		}
+		public event EncodedEventHandler OnEncodingFinished; // never raised: the bytes are ready at once (GetBytes)
 
 		public byte[] GetBytes() { return bytes; }
 

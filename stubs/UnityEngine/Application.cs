@@ -18,11 +18,7 @@ namespace UnityEngine
 		public static string dataPath { get { return Engine.dataPath; } }
 		public static RuntimePlatform platform { get { return Engine.platform; } }
 		public static SystemLanguage systemLanguage { get { return Engine.systemLanguage; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static string loadedLevelName { get { return Engine.loadedLevelName; } }
-		public static int loadedLevel { get { return Engine.loadedLevel; } }
-		public static int levelCount { get { return Engine.scenes.Count; } }
 
 		/// <summary>The level is loaded at the end of the frame.</summary>
 		public static void LoadLevel(string name) { LoadLevelAsync(name); }

@@ -32,7 +32,6 @@ namespace UnityEngine
 		{
 			foreach (var c in Engine.coroutines) if (c.owner == (object)this && c.name == methodName) c.done = true;
 		}
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 
@@ -60,6 +59,5 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1 : 0; } }
 	}
 }

@@ -3,18 +3,11 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, orthographicSize = 5, depth;
+		public float fieldOfView = 60, nearClipPlane = 0.3f, orthographicSize = 5;
 		public bool orthographic;
 		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
-		/// <summary>Normalized viewport rectangle on the screen.</summary>
-		public Rect rect = new Rect(0, 0, 1, 1);
-		float? fixedAspect;
-
-		public float aspect { get { return fixedAspect ?? (pixelHeight > 0 ? pixelWidth / pixelHeight : 1); } set { fixedAspect = value; } }
-		public void ResetAspect() { fixedAspect = null; }
-		public float pixelWidth { get { return Screen.width * rect.width; } }
-		public float pixelHeight { get { return Screen.height * rect.height; } }
-		public Rect pixelRect { get { return new Rect(Screen.width * rect.x, Screen.height * rect.y, pixelWidth, pixelHeight); } }
+		/// <summary>The camera fills the screen.</summary>
+		public float aspect { get { return Screen.height > 0 ? (float)Screen.width / Screen.height : 1; } }
 
 		/// <summary>The first enabled camera of an active object tagged "MainCamera".</summary>
 		public static Camera main
@@ -44,13 +37,6 @@ namespace UnityEngine
 			if (orthographic) return new Vector3(0.5f + l.x / (orthographicSize * aspect) * 0.5f, 0.5f + l.y / orthographicSize * 0.5f, l.z);
 			return new Vector3(0.5f + l.x / (l.z * tanHalf * aspect) * 0.5f, 0.5f + l.y / (l.z * tanHalf) * 0.5f, l.z);
 		}
-		public Vector3 ViewportToWorldPoint(Vector3 v)
-		{
-			Vector3 l = Local(v);
-			if (!orthographic) l *= v.z;
-			else l.z = v.z;
-			return transform.position + transform.rotation * l;
-		}
 		public Ray ViewportPointToRay(Vector3 v)
 		{
 			Vector3 l = Local(v);
@@ -64,10 +50,9 @@ namespace UnityEngine
 			if (orthographic) return new Vector3(x * orthographicSize * aspect, y * orthographicSize, 0);
 			return new Vector3(x * tanHalf * aspect, y * tanHalf, 1);
 		}
-		public Vector3 ScreenToViewportPoint(Vector3 p) { Rect r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 v) { Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
+		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
+		public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
 		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
-		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
 		public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
 	}
 }

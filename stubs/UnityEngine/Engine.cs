@@ -19,7 +19,6 @@ namespace UnityEngine
 		public string style;       // style name, may be null
 		public int depth;          // GUI.depth at the call
 		public object owner;       // the MonoBehaviour whose OnGUI drew it
-		public bool clicked;       // true for the one Button/Toggle that took this frame's click
 	}
 
 	public static partial class Engine
@@ -47,8 +46,6 @@ namespace UnityEngine
 			if (i < 0) { Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings."); return; }
 			foreach (var g in SceneObjects()) if (g.transform.parent == null && !g.keep) DestroyNow(g);
 			loadedLevelName = name;
-			loadedLevel = i;
-			levelLoadTime = time;
 			scenes[i].build();
 		}
 		/// <summary>A GameObject outside the scene, like a prefab asset: it gets no messages and no Find sees it; Instantiate clones it into the scene.</summary>
@@ -65,13 +62,13 @@ namespace UnityEngine
 			}
 			objects.Clear(); scenes.Clear(); coroutines.Clear(); pendingDestroy.Clear();
 			pendingLevel = null; pendingOp = null;
-			loadedLevelName = ""; loadedLevel = 0; time = levelLoadTime = 0; frameCount = 0;
+			loadedLevelName = ""; time = 0; frameCount = 0;
 			screenWidth = 1136; screenHeight = 640; dpi = 0;
 			persistentDataPath = streamingAssetsPath = dataPath = resourcesPath = "";
 			systemLanguage = SystemLanguage.German; platform = RuntimePlatform.Android; frameStep = 1f / 30f;
 			drawn = new List<GUIRecord>(); log.Clear(); onLog = null; openedURLs.Clear(); quitRequested = false;
 			PlayerPrefs.Forget(); Resources.loaded.Clear();
-			Screen.orientationField = null; QualitySettings.level = 2; QualitySettings.antiAliasing = 0;
+			Screen.orientationField = null; QualitySettings.antiAliasing = 0;
 			Input.Engine_Reset(); GUI.Engine_Reset();
 		}
 
@@ -138,8 +135,8 @@ namespace UnityEngine
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<(string name, Action build)> scenes = new List<(string, Action)>();
 		internal static string loadedLevelName = "", pendingLevel;
-		internal static int loadedLevel, frameCount;
-		internal static double time, levelLoadTime;
+		internal static int frameCount;
+		internal static double time;
 		internal static AsyncOperation pendingOp;
 		internal static List<(Object obj, double at)> pendingDestroy = new List<(Object, double)>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();

@@ -10,11 +10,11 @@ namespace UnityEngine
 
 		static bool Touches { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 
-		static Input.Frame Queue(Vector2 gui, TouchPhase phase, int finger, Vector2 delta)
+		static Input.Frame Queue(Vector2 gui, TouchPhase phase)
 		{
 			Vector2 p = new Vector2(gui.x, screenHeight - gui.y);
 			Input.Frame f = new Input.Frame { mouse = p, mouseDown = phase == TouchPhase.Began, mouseUp = phase == TouchPhase.Ended };
-			if (Touches) f.touches.Add(new Touch { fingerId = finger, tapCount = 1, position = p, deltaPosition = new Vector2(delta.x, -delta.y), deltaTime = frameStep, phase = phase });
+			if (Touches) f.touches.Add(new Touch { position = p, phase = phase });
 			Input.queue.Enqueue(f);
 			return f;
 		}
@@ -23,22 +23,17 @@ namespace UnityEngine
 		public static void Tap(float x, float y)
 		{
 			Vector2 p = new Vector2(x, y);
-			Queue(p, TouchPhase.Began, 0, Vector2.zero);
-			Queue(p, TouchPhase.Ended, 0, Vector2.zero).guiClick = p;
+			Queue(p, TouchPhase.Began);
+			Queue(p, TouchPhase.Ended).guiClick = p;
 		}
 
 		/// <summary>A drag in GUI coordinates: Began at (x1,y1), Moved over steps frames, Ended at (x2,y2); gives no GUI click.</summary>
 		public static void Drag(float x1, float y1, float x2, float y2, int steps = 10)
 		{
-			Vector2 a = new Vector2(x1, y1), b = new Vector2(x2, y2), last = a;
-			Queue(a, TouchPhase.Began, 0, Vector2.zero);
-			for (int i = 1; i <= steps; i++)
-			{
-				Vector2 p = a + (b - a) * ((float)i / steps);
-				Queue(p, TouchPhase.Moved, 0, p - last);
-				last = p;
-			}
-			Queue(b, TouchPhase.Ended, 0, Vector2.zero);
+			Vector2 a = new Vector2(x1, y1), b = new Vector2(x2, y2);
+			Queue(a, TouchPhase.Began);
+			for (int i = 1; i <= steps; i++) Queue(a + (b - a) * ((float)i / steps), TouchPhase.Moved);
+			Queue(b, TouchPhase.Ended);
 		}
 
 		/// <summary>Queues one frame holding exactly these touches (screen coordinates, bottom-left origin); the mouse follows the first.</summary>
@@ -67,7 +62,7 @@ namespace UnityEngine
 
 		public static void SetLocation(float latitude, float longitude)
 		{
-			location = new LocationInfo { latitude = latitude, longitude = longitude, horizontalAccuracy = 10, verticalAccuracy = 10 };
+			location = new LocationInfo { latitude = latitude, longitude = longitude };
 		}
 	}
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		public string text = "";
 		public Texture image;
-		public GUIContent() { }
 		public GUIContent(string text) { this.text = text ?? ""; }
 		public GUIContent(Texture image) { this.image = image; }
 		public GUIContent(string text, Texture image) : this(text) { this.image = image; }
@@ -21,22 +20,20 @@ namespace UnityEngine
 	public class GUIStyle
 	{
 		public string name = "";
-		public int fontSize;
 		public TextAnchor alignment;
 		public ImagePosition imagePosition;
-		public RectOffset padding = new RectOffset(), margin = new RectOffset(), overflow = new RectOffset();
+		public RectOffset padding = new RectOffset(), overflow = new RectOffset();
 		public GUIStyle() { }
 		public GUIStyle(GUIStyle other)
 		{
-			name = other.name; fontSize = other.fontSize; alignment = other.alignment; imagePosition = other.imagePosition;
-			padding = Copy(other.padding); margin = Copy(other.margin); overflow = Copy(other.overflow);
+			name = other.name; alignment = other.alignment; imagePosition = other.imagePosition;
+			padding = Copy(other.padding); overflow = Copy(other.overflow);
 		}
 		static RectOffset Copy(RectOffset o) { return new RectOffset(o.left, o.right, o.top, o.bottom); }
-		public static GUIStyle none { get { return new GUIStyle { name = "none" }; } }
 		public static implicit operator GUIStyle(string name) { return GUI.skin.GetStyle(name); }
 
-		// measured from the text: 0.5*fontSize a character, 1.2*fontSize a line (fontSize 0 means 16)
-		float font { get { return fontSize > 0 ? fontSize : 16; } }
+		// measured from the text in a 16 px font: 8 px a character, 19.2 px a line
+		const float font = 16;
 		Texture Image(GUIContent c) { return imagePosition == ImagePosition.TextOnly ? null : c.image; }
 		Vector2 WithImage(GUIContent c, float w, float h)
 		{
@@ -78,10 +75,7 @@ namespace UnityEngine
 			if (!styles.TryGetValue(styleName ?? "", out s)) styles[styleName ?? ""] = s = new GUIStyle { name = styleName ?? "" };
 			return s;
 		}
-		public GUIStyle label { get { return GetStyle("label"); } }
-		public GUIStyle box { get { return GetStyle("box"); } }
 		public GUIStyle button { get { return GetStyle("button"); } }
-		public GUIStyle toggle { get { return GetStyle("toggle"); } }
 	}
 
 	public static class GUI
@@ -186,48 +180,28 @@ namespace UnityEngine
 				if (rec != null && enabled && click != null) candidates.Add(new Candidate { owner = owner, ordinal = ordinal, depth = depth, rect = rec.rect });
 				return false;
 			}
-			bool hit = owner == winner && ordinal == winnerOrdinal;
-			if (hit && rec != null) rec.clicked = true;
-			return hit;
+			return owner == winner && ordinal == winnerOrdinal;
 		}
 		static GUIContent C(string t) { return new GUIContent(t); }
 		static GUIContent C(Texture t) { return new GUIContent(t); }
 
-		public static void Label(Rect r, string text) { Label(r, C(text), skin.label); }
-		public static void Label(Rect r, string text, GUIStyle style) { Label(r, C(text), style); }
-		public static void Label(Rect r, Texture image) { Label(r, C(image), skin.label); }
-		public static void Label(Rect r, Texture image, GUIStyle style) { Label(r, C(image), style); }
-		public static void Label(Rect r, GUIContent content) { Label(r, content, skin.label); }
-		public static void Label(Rect r, GUIContent content, GUIStyle style) { Draw("Label", r, content, style); }
+		public static void Label(Rect r, string text, GUIStyle style) { Draw("Label", r, C(text), style); }
 
-		public static void Box(Rect r, string text) { Box(r, C(text), skin.box); }
 		public static void Box(Rect r, string text, GUIStyle style) { Box(r, C(text), style); }
-		public static void Box(Rect r, Texture image) { Box(r, C(image), skin.box); }
-		public static void Box(Rect r, Texture image, GUIStyle style) { Box(r, C(image), style); }
-		public static void Box(Rect r, GUIContent content) { Box(r, content, skin.box); }
 		public static void Box(Rect r, GUIContent content, GUIStyle style) { Draw("Box", r, content, style); }
 
 		public static bool Button(Rect r, string text) { return Button(r, C(text), skin.button); }
 		public static bool Button(Rect r, string text, GUIStyle style) { return Button(r, C(text), style); }
 		public static bool Button(Rect r, Texture image) { return Button(r, C(image), skin.button); }
 		public static bool Button(Rect r, Texture image, GUIStyle style) { return Button(r, C(image), style); }
-		public static bool Button(Rect r, GUIContent content) { return Button(r, content, skin.button); }
 		public static bool Button(Rect r, GUIContent content, GUIStyle style) { return Clickable("Button", r, content, style); }
 
-		public static bool Toggle(Rect r, bool value, string text) { return Toggle(r, value, C(text), skin.toggle); }
-		public static bool Toggle(Rect r, bool value, string text, GUIStyle style) { return Toggle(r, value, C(text), style); }
-		public static bool Toggle(Rect r, bool value, Texture image) { return Toggle(r, value, C(image), skin.toggle); }
-		public static bool Toggle(Rect r, bool value, Texture image, GUIStyle style) { return Toggle(r, value, C(image), style); }
-		public static bool Toggle(Rect r, bool value, GUIContent content) { return Toggle(r, value, content, skin.toggle); }
 		public static bool Toggle(Rect r, bool value, GUIContent content, GUIStyle style) { return Clickable("Toggle", r, content, style) ? !value : value; }
 
 		public static void DrawTexture(Rect r, Texture image) { DrawTexture(r, image, ScaleMode.StretchToFill); }
-		public static void DrawTexture(Rect r, Texture image, ScaleMode scaleMode) { DrawTexture(r, image, scaleMode, true, 0); }
-		public static void DrawTexture(Rect r, Texture image, ScaleMode scaleMode, bool alphaBlend) { DrawTexture(r, image, scaleMode, alphaBlend, 0); }
-		public static void DrawTexture(Rect r, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { Draw("DrawTexture", r, C(image), null); }
+		public static void DrawTexture(Rect r, Texture image, ScaleMode scaleMode) { Draw("DrawTexture", r, C(image), null); }
 
-		public static void BeginGroup(Rect r) { BeginGroup(r, GUIStyle.none); }
-		public static void BeginGroup(Rect r, GUIStyle style)
+		public static void BeginGroup(Rect r)
 		{
 			Rect g = Offset(r);
 			groups.Add(new Rect[] { g, Intersect(g, Clip) });

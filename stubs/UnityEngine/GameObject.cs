@@ -12,12 +12,7 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool prefab)
 		{
 			this.name = name;
@@ -27,7 +22,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return _transform; } }
-		public GameObject gameObject { get { return this; } }
 		internal bool InScene { get { return !destroyed && !_transform.root.gameObject.prefab; } }
 
 		public bool activeSelf { get { return activeSelfField; } internal set { activeSelfField = value; } }
@@ -104,7 +98,6 @@ namespace UnityEngine
 			var a = FindGameObjectsWithTag(tag);
 			return a.Length > 0 ? a[0] : null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			var l = new List<GameObject>();

@@ -11,27 +11,22 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId, tapCount;
-		public Vector2 position, deltaPosition;
-		public float deltaTime;
+		public int fingerId;
+		public Vector2 position;
 		public TouchPhase phase;
 	}
 
 	public struct LocationInfo
 	{
-		public float latitude, longitude, altitude, horizontalAccuracy, verticalAccuracy;
-		public double timestamp;
+		public float latitude, longitude;
 	}
 
 	public class LocationService
 	{
 		int startFrame;
-		public bool isEnabledByUser { get { return true; } }
 		public LocationServiceStatus status { get; private set; }
 		public LocationInfo lastData { get; private set; }
-		public void Start() { Start(10f, 10f); }
-		public void Start(float desiredAccuracyInMeters) { Start(desiredAccuracyInMeters, 10f); }
-		public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters)
+		public void Start(float desiredAccuracyInMeters)
 		{
 			if (status == LocationServiceStatus.Running) return;
 			status = LocationServiceStatus.Initializing;
@@ -43,9 +38,7 @@ namespace UnityEngine
 			if (status == LocationServiceStatus.Stopped || Engine.location == null) return;
 			if (status == LocationServiceStatus.Initializing && Time.frameCount <= startFrame) return;
 			status = LocationServiceStatus.Running;
-			LocationInfo l = Engine.location.Value;
-			l.timestamp = Time.time;
-			lastData = l;
+			lastData = Engine.location.Value;
 		}
 	}
 
@@ -67,14 +60,12 @@ namespace UnityEngine
 		}
 		internal static readonly Queue<Frame> queue = new Queue<Frame>();
 		static Frame cur = new Frame();
-		static bool mouseHeld;
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		static LocationService loc = new LocationService();
 
 		public static Vector3 mousePosition { get; private set; }
 		public static int touchCount { get { return cur.touches.Count; } }
 		public static Touch GetTouch(int index) { return cur.touches[index]; }
-		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && cur.mouseDown; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && cur.mouseUp; }
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
@@ -92,8 +83,6 @@ namespace UnityEngine
 		{
 			cur = queue.Count > 0 ? queue.Dequeue() : new Frame();
 			if (cur.mouse != null) mousePosition = cur.mouse.Value;
-			if (cur.mouseDown) mouseHeld = true;
-			if (cur.mouseUp) mouseHeld = false;
 			foreach (KeyCode k in cur.keysDown) held.Add(k);
 			foreach (KeyCode k in cur.keysUp) held.Remove(k);
 			loc.Engine_Update();
@@ -103,7 +92,6 @@ namespace UnityEngine
 		{
 			queue.Clear();
 			cur = new Frame();
-			mouseHeld = false;
 			held.Clear();
 			mousePosition = Vector3.zero;
 			loc = new LocationService();

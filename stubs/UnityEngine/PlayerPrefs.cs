@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: int/float/string values kept in persistentDataPath/PlayerPrefs.json.
+// Stand-in for UnityEngine.PlayerPrefs: int/string values kept in persistentDataPath/PlayerPrefs.json.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -24,32 +24,23 @@ namespace UnityEngine
 				using var doc = JsonDocument.Parse(File.ReadAllText(loadedFrom));
 				foreach (var section in doc.RootElement.EnumerateObject())
 					foreach (var p in section.Value.EnumerateObject())
-						values[p.Name] = section.Name == "int" ? p.Value.GetInt32() : section.Name == "float" ? p.Value.GetSingle() : (object)p.Value.GetString();
+						values[p.Name] = section.Name == "int" ? p.Value.GetInt32() : (object)p.Value.GetString();
 				return values;
 			}
 		}
 
 		static void Set(string key, object value) { Values[key] = value; Save(); }
-		static T Get<T>(string key, T defaultValue) { return Values.TryGetValue(key, out var v) && v is T t ? t : defaultValue; }
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value); }
-		public static int GetInt(string key) { return Get(key, 0); }
-		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-		public static string GetString(string key) { return Get(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
+		public static int GetInt(string key) { return Values.TryGetValue(key, out var v) && v is int i ? i : 0; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 
 		public static void Save()
 		{
 			if (FilePath == null) return;
-			var sections = new Dictionary<string, Dictionary<string, object>> { ["int"] = new(), ["float"] = new(), ["string"] = new() };
-			foreach (var kv in Values) sections[kv.Value is int ? "int" : kv.Value is float ? "float" : "string"][kv.Key] = kv.Value;
+			var sections = new Dictionary<string, Dictionary<string, object>> { ["int"] = new(), ["string"] = new() };
+			foreach (var kv in Values) sections[kv.Value is int ? "int" : "string"][kv.Key] = kv.Value;
 			Directory.CreateDirectory(Engine.persistentDataPath);
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(sections));
 		}

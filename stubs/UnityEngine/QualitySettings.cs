@@ -1,12 +1,9 @@
-// Stand-in for UnityEngine.QualitySettings: remembers the level and antialiasing asked for.
+// Stand-in for UnityEngine.QualitySettings: remembers the antialiasing asked for; a quality level changes nothing, as nothing is drawn.
 namespace UnityEngine
 {
 	public static class QualitySettings
 	{
-		internal static int level = 2;
 		public static int antiAliasing;
-		public static int GetQualityLevel() { return level; }
-		public static void SetQualityLevel(int index) { level = index; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 	}
 }

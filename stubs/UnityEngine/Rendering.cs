@@ -1,33 +1,27 @@
 // Stand-in for Unity's rendering types (Renderer, MeshRenderer, MeshFilter, SkinnedMeshRenderer, Mesh, Material, Shader, TextMesh, Gizmos): data only, nothing is drawn.
-using System;
-
 namespace UnityEngine
 {
 	public class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
 	{
-		public Shader shader;
 		public Color color = Color.white;
 		public Texture mainTexture;
 		internal Renderer owner; // the renderer this instance was copied for
-		public Material(string contents) { shader = new Shader { name = contents }; }
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
+		public Material(string contents) { } // shader source: nothing is drawn
+		public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; }
 	}
 
 	public class Mesh : Object
 	{
-		Vector3[] verts = new Vector3[0], norms = new Vector3[0];
+		Vector3[] verts = new Vector3[0];
 		Vector2[] uvs = new Vector2[0];
 		int[] tris = new int[0];
 		public Bounds bounds;
 		internal MeshFilter owner; // the filter this instance was copied for
 		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
-		public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = (Vector2[])value.Clone(); } }
 		public int[] triangles { get { return (int[])tris.Clone(); } set { tris = (int[])value.Clone(); RecalculateBounds(); } } // as in Unity, setting triangles recalculates the bounds
 		public void RecalculateBounds()
@@ -35,20 +29,10 @@ namespace UnityEngine
 			bounds = new Bounds(verts.Length > 0 ? verts[0] : Vector3.zero, Vector3.zero);
 			foreach (Vector3 v in verts) bounds.Encapsulate(v);
 		}
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[verts.Length];
-			for (int i = 0; i + 2 < tris.Length; i += 3)
-			{
-				Vector3 f = Vector3.Cross(verts[tris[i + 1]] - verts[tris[i]], verts[tris[i + 2]] - verts[tris[i]]);
-				n[tris[i]] += f; n[tris[i + 1]] += f; n[tris[i + 2]] += f;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			norms = n;
-		}
+		public void RecalculateNormals() { } // nothing reads normals here
 		internal Mesh Engine_Copy()
 		{
-			Mesh m = new Mesh { name = name + " Instance", verts = verts, norms = norms, uvs = uvs, tris = tris, bounds = bounds };
+			Mesh m = new Mesh { name = name + " Instance", verts = verts, uvs = uvs, tris = tris, bounds = bounds };
 			return m;
 		}
 		/// <summary>A box of the given size centred on the origin (8 corners, 12 triangles).</summary>
@@ -59,7 +43,6 @@ namespace UnityEngine
 			for (int i = 0; i < 8; i++) v[i] = new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z);
 			Mesh m = new Mesh { name = "Box", verts = v, uvs = new Vector2[8],
 				tris = new int[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 } };
-			m.RecalculateNormals();
 			m.RecalculateBounds();
 			return m;
 		}
@@ -102,21 +85,6 @@ namespace UnityEngine
 			if (mats.Length == 0) mats = new Material[] { new Material("Default-Diffuse") { name = "Default-Diffuse" } };
 			for (int i = 0; i < mats.Length; i++)
 				if (mats[i] != null && mats[i].owner != this) mats[i] = new Material(mats[i]) { name = mats[i].name.EndsWith(" (Instance)") ? mats[i].name : mats[i].name + " (Instance)", owner = this };
-		}
-		/// <summary>World-space box around the mesh of this object's MeshFilter.</summary>
-		public Bounds bounds
-		{
-			get
-			{
-				MeshFilter f = GetComponent<MeshFilter>();
-				SkinnedMeshRenderer s = this as SkinnedMeshRenderer;
-				Mesh m = s != null ? s.sharedMesh : f != null ? f.sharedMesh : null;
-				if (m == null) return new Bounds(transform.position, Vector3.zero);
-				Bounds b = m.bounds, r = new Bounds(transform.TransformPoint(b.center), Vector3.zero);
-				for (int i = 0; i < 8; i++)
-					r.Encapsulate(transform.TransformPoint(b.center + Vector3.Scale(b.extents, new Vector3((i & 1) != 0 ? 1 : -1, (i & 2) != 0 ? 1 : -1, (i & 4) != 0 ? 1 : -1))));
-				return r;
-			}
 		}
 	}
 

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Resources and TextAsset: assets read from the folder Engine.resourcesPath.
-using System;
 using System.Collections.Generic;
 using System.IO;
 
@@ -37,11 +36,6 @@ namespace UnityEngine
 				break;
 			}
 			return loaded[path] = o;
-		}
-		public static Object Load(string path, Type systemTypeInstance)
-		{
-			var o = Load(path);
-			return systemTypeInstance.IsInstanceOfType(o) ? o : null;
 		}
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 	}

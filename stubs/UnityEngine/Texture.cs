@@ -86,15 +86,13 @@ namespace UnityEngine
 					SetPixel(destX + x, destY + y, src != null ? src.GetPixel((int)source.x + x, (int)source.y + y) : Color.black);
 		}
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 	}
 
 	public class RenderTexture : Texture
 	{
 		internal readonly Texture2D pixels;
-		public int depth;
 		public static RenderTexture active;
-		public RenderTexture(int width, int height, int depth) { pixels = new Texture2D(width, height); this.depth = depth; }
+		public RenderTexture(int width, int height, int depth) { pixels = new Texture2D(width, height); }
 		public override int width { get { return pixels.width; } }
 		public override int height { get { return pixels.height; } }
 	}

@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		public static float time { get { return (float)Engine.time; } }
 		public static float deltaTime { get { return Engine.frameStep; } }
-		public static float realtimeSinceStartup { get { return (float)Engine.time; } }
-		public static float timeSinceLevelLoad { get { return (float)(Engine.time - Engine.levelLoadTime); } }
 		public static int frameCount { get { return Engine.frameCount; } }
 	}
 }

@@ -32,8 +32,6 @@ namespace UnityEngine
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return parentT == null ? localScale : Mul(parentT.lossyScale, localScale); } }
 		public Vector3 forward { get { return rotation * new Vector3(0, 0, 1); } }
-		public Vector3 up { get { return rotation * new Vector3(0, 1, 0); } }
-		public Vector3 right { get { return rotation * new Vector3(1, 0, 0); } }
 
 		/// <summary>Setting it keeps the world position, rotation and (as far as possible) scale.</summary>
 		public Transform parent
@@ -51,7 +49,6 @@ namespace UnityEngine
 			}
 		}
 		public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 		/// <summary>Child by name or by a "a/b" path below this transform (inactive ones too).</summary>
@@ -83,18 +80,11 @@ namespace UnityEngine
 			if (parentT != null) p = parentT.InverseTransformPoint(p);
 			return Div(Quaternion.Inverse(localRotation) * (p - localPosition), localScale);
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void LookAt(Transform target) { LookAt(target.position); }
 		public void LookAt(Vector3 worldPosition)
 		{
 			var f = worldPosition - position;
 			if (f.sqrMagnitude > 0) rotation = Quaternion.LookRotation(f);
 		}
-		public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Translate(Vector3 translation) { position = position + TransformDirection(translation); }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 	}
 }
