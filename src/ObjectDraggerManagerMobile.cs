@@ -86,32 +86,14 @@ public class ObjectDraggerManagerMobile : MonoBehaviour
 			}
 		}
 
-		RaycastHit[] hits = Physics.RaycastAll (mainCamera.ScreenPointToRay (touchPosition), 1000, 1 << ObjectDraggerInfo.InteractiveObjectLayer.value);
+		RaycastHit hit;
+		Transform piece = PieceAt (touchPosition, mainCamera, out hit);
 		// A touch on the empty floor selects nothing; a shown tooltip stays until it is closed.
-		if (hits.Length < 1) {
-			return;
-		}
-		RaycastHit hit = hits [0];
-		for (int i = hits.Length - 1; i > 0; i--) {
-			if (hits [i].distance < hit.distance) {
-				hit = hits [i];
-			}
-		}
-
-		// Up from the hit collider to the piece it belongs to, or to the scale object.
-		Transform scaleObject = InstantiateManager.staticScaleObject.transform;
-		Transform piece = hit.transform;
-		while (piece != null && piece != scaleObject && !piece.CompareTag (ObjectDraggerInfo.furnitureTag) && !piece.CompareTag (ObjectDraggerInfo.accessoireTag) && !piece.CompareTag (ObjectDraggerInfo.fixedAccessoireTag)) {
-			piece = piece.parent;
-		}
 		if (piece == null) {
 			return;
 		}
 		// Grouped furniture moves as a group: the group parent is dragged, the touched piece is highlighted.
-		Transform target = piece;
-		if (!piece.CompareTag (ObjectDraggerInfo.accessoireTag) && piece.parent != null && piece.parent.CompareTag (ObjectDraggerInfo.groupParentTag)) {
-			target = piece.parent;
-		}
+		Transform target = DragTarget (piece);
 
 		// Raised first, so an old dragger of the same target ends before the new one takes it.
 		if (OnNewDraggerObject != null) {
@@ -126,9 +108,46 @@ public class ObjectDraggerManagerMobile : MonoBehaviour
 
 		// A shown tooltip follows the touched piece; a hidden one waits for showTooltip, which takes
 		// the last dragged object (GUIToolTip.lastActiveObject).
-		if (highlightTarget != null && highlightTarget != piece && piece != scaleObject) {
+		if (highlightTarget != null && highlightTarget != piece && piece != InstantiateManager.staticScaleObject.transform) {
 			SetHighlightTarget (piece);
 		}
+	}
+
+	/// <summary>
+	/// The piece under a screen point: the nearest interactive object hit, walked up to the piece it
+	/// belongs to, or to the scale object; null on the empty floor.
+	/// </summary>
+	public static Transform PieceAt (Vector2 screenPosition, Camera camera, out RaycastHit hit)
+	{
+		hit = default(RaycastHit);
+		RaycastHit[] hits = Physics.RaycastAll (camera.ScreenPointToRay (screenPosition), 1000, 1 << ObjectDraggerInfo.InteractiveObjectLayer.value);
+		if (hits.Length < 1) {
+			return null;
+		}
+		hit = hits [0];
+		for (int i = hits.Length - 1; i > 0; i--) {
+			if (hits [i].distance < hit.distance) {
+				hit = hits [i];
+			}
+		}
+
+		Transform scaleObject = InstantiateManager.staticScaleObject.transform;
+		Transform piece = hit.transform;
+		while (piece != null && piece != scaleObject && !piece.CompareTag (ObjectDraggerInfo.furnitureTag) && !piece.CompareTag (ObjectDraggerInfo.accessoireTag) && !piece.CompareTag (ObjectDraggerInfo.fixedAccessoireTag)) {
+			piece = piece.parent;
+		}
+		return piece;
+	}
+
+	/// <summary>
+	/// What a drag of the piece moves: the group parent of grouped furniture, else the piece.
+	/// </summary>
+	public static Transform DragTarget (Transform piece)
+	{
+		if (!piece.CompareTag (ObjectDraggerInfo.accessoireTag) && piece.parent != null && piece.parent.CompareTag (ObjectDraggerInfo.groupParentTag)) {
+			return piece.parent;
+		}
+		return piece;
 	}
 
 	void NewSecondTouch (Vector2 firstTouch, Vector2 secondTouch)

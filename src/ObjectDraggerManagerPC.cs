@@ -55,28 +55,13 @@ public class ObjectDraggerManagerPC : MonoBehaviour
 			return;
 		}
 		Vector2 mousePosition = Input.mousePosition;
-		RaycastHit[] hits = Physics.RaycastAll (mainCamera.ScreenPointToRay (mousePosition), 1000, 1 << ObjectDraggerInfo.InteractiveObjectLayer.value);
-		if (hits.Length < 1) {
-			return;
-		}
-		RaycastHit hit = hits [0];
-		for (int i = hits.Length - 1; i > 0; i--) {
-			if (hits [i].distance < hit.distance) {
-				hit = hits [i];
-			}
-		}
-
-		// Up from the hit collider to its piece; grouped furniture is dragged by its group parent.
-		Transform target = hit.transform;
-		while (target != null && !target.CompareTag (ObjectDraggerInfo.furnitureTag) && !target.CompareTag (ObjectDraggerInfo.accessoireTag) && !target.CompareTag (ObjectDraggerInfo.fixedAccessoireTag)) {
-			target = target.parent;
-		}
+		RaycastHit hit;
+		Transform target = ObjectDraggerManagerMobile.PieceAt (mousePosition, mainCamera, out hit);
 		if (target == null) {
 			return;
 		}
-		if (!target.CompareTag (ObjectDraggerInfo.accessoireTag) && target.parent != null && target.parent.CompareTag (ObjectDraggerInfo.groupParentTag)) {
-			target = target.parent;
-		}
+		// Grouped furniture is dragged by its group parent.
+		target = ObjectDraggerManagerMobile.DragTarget (target);
 
 		// Raised first, so an old dragger of the same target ends before the new one takes it.
 		if (OnNewDraggerObject != null) {
