@@ -117,6 +117,11 @@ public static class HostApp
 				if (a.Length != 5 || !numbers) return "usage: drag X1 Y1 X2 Y2";
 				Engine.Drag(n[1], n[2], n[3], n[4], 10);
 				break;
+			case "fingers":
+				// the first finger rests while the second moves: round the first it turns a piece, away or nearer it pinches the scale
+				if (a.Length != 7 || !numbers) return "usage: fingers X Y X1 Y1 X2 Y2";
+				Engine.TwoFingers(new Vector2(n[1], n[2]), new Vector2(n[3], n[4]), new Vector2(n[5], n[6]));
+				break;
 			case "key":
 				KeyCode key;
 				if (a.Length != 2 || !Enum.TryParse(a[1], true, out key)) return "usage: key Escape|Menu";
@@ -195,7 +200,7 @@ public static class HostApp
 				if (g)
 				{
 					Vector3 p = Camera.main.WorldToScreenPoint(g.transform.position);
-					sb.AppendFormat("Object \"{0}\" at ({1},{2})\n", g.name, (int)p.x, (int)(Engine.screenHeight - p.y));
+					sb.AppendFormat("Object \"{0}\" at ({1},{2}) turned {3:0} scale {4:0.##}\n", g.name, (int)p.x, (int)(Engine.screenHeight - p.y), g.transform.eulerAngles.y, g.transform.lossyScale.x);
 				}
 		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)))
 			sb.Append("TextMesh \"").Append(t.text).Append("\"\n");

@@ -58,11 +58,7 @@ public class FurnishTests
 	/// <summary>A finger held at first while a second one moves from first + from to first + to, then both lift.</summary>
 	static void TwoFingers(Vector2 first, Vector2 from, Vector2 to)
 	{
-		Engine.QueueTouches(Finger(0, first, TouchPhase.Began));
-		for (int i = 0; i <= 6; i++)
-			Engine.QueueTouches(Finger(0, first, TouchPhase.Stationary), Finger(1, first + Vector2.Lerp(from, to, i / 5f), i == 0 ? TouchPhase.Began : i < 6 ? TouchPhase.Moved : TouchPhase.Ended));
-		Engine.QueueTouches(Finger(0, first, TouchPhase.Ended));
-		Harness.Run("wait 1");
+		Harness.Run(string.Format("fingers {0} {1} {2} {3} {4} {5}", first.x, first.y, first.x + from.x, first.y + from.y, first.x + to.x, first.y + to.y));
 	}
 
 	[Fact]
@@ -146,6 +142,36 @@ public class FurnishTests
 		// the second finger goes round the first by a quarter turn: the piece turns by as much about the vertical
 		TwoFingers(Gui(sofa.position), new Vector2(100, 0), new Vector2(0, -100));
 		Assert.Equal(0, Quaternion.Angle(Quaternion.Euler(0, 60, 0), sofa.rotation), 1);
+	}
+
+	[Fact]
+	public void OnADesktopTheLeftButtonMovesAPieceAndTheRightOneTurnsIt()
+	{
+		HostSettings s = null;
+		Start(x => { s = x; x.platform = RuntimePlatform.WindowsPlayer; });
+		using (SQLiteConnection con = new SQLiteConnection("Data Source=" + Path.Combine(s.data, "saveData", "Save.db")))
+		{
+			con.Open();
+			new SQLiteCommand("INSERT INTO SaveInteractiveObject(Sceneid,ProductId,subId,PositionX,PositionY,PositionZ,RotationX,RotationY,RotationZ,RotationW,MaterialId) VALUES (6,101,0,0,0.4,2,0,0,0,1,0)", con).ExecuteNonQuery();
+		}
+		// the album page's thumbnails read touches only: the scene page opens as a tap on one opens it
+		Harness.Run("tap Visualisieren");
+		ActiveObjects.scene = 6;
+		Handler.NewPage(GUIPageToOpen.SceneInfo);
+		Harness.Run("wait 1", "tap Bearbeiten");
+		Transform sofa = Assert.Single(InstantiateManager.objectList).transform;
+		Vector2 a = Gui(sofa.position - new Vector3(0, 0.3f, 0)), b = Gui(sofa.position + new Vector3(-1, -0.3f, 0));
+		Harness.Run(string.Format("drag {0} {1} {2} {3}", a.x, a.y, b.x, b.y));
+		// released at once, it slides on until it is within the slide's stop distance (the root of 0.2) of the cursor
+		Assert.InRange(sofa.position.x, -1, -1 + Mathf.Sqrt(0.2f));
+		Assert.Equal(new Vector2(0.4f, 2), new Vector2(sofa.position.y, sofa.position.z));
+		// the right button takes the piece at its grab point and carries that point a quarter turn round the centre
+		RaycastHit hit;
+		ObjectDraggerManagerMobile.PieceAt(new Vector2(b.x, Engine.screenHeight - b.y), Camera.main, out hit);
+		Vector3 centre = new Vector3(sofa.position.x, hit.point.y, sofa.position.z), to = Gui(centre + Quaternion.Euler(0, 90, 0) * (hit.point - centre));
+		Engine.Drag(b.x, b.y, to.x, to.y, 10, 1);
+		Harness.Run("wait 1");
+		Assert.Equal(0, Quaternion.Angle(Quaternion.Euler(0, 90, 0), sofa.rotation), 1);
 	}
 
 	// A module held 0.5 from where its right snap point meets the other's left one is pulled there and joins it

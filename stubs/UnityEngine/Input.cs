@@ -54,6 +54,7 @@ namespace UnityEngine
 		{
 			public List<Touch> touches = new List<Touch>();
 			public Vector3? mouse;
+			public int mouseButton;
 			public bool mouseDown, mouseUp;
 			public List<KeyCode> keysDown = new List<KeyCode>(), keysUp = new List<KeyCode>();
 			public Vector2? guiClick;
@@ -66,8 +67,8 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; private set; }
 		public static int touchCount { get { return cur.touches.Count; } }
 		public static Touch GetTouch(int index) { return cur.touches[index]; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && cur.mouseDown; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && cur.mouseUp; }
+		public static bool GetMouseButtonDown(int button) { return button == cur.mouseButton && cur.mouseDown; }
+		public static bool GetMouseButtonUp(int button) { return button == cur.mouseButton && cur.mouseUp; }
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return cur.keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return cur.keysUp.Contains(key); }

@@ -48,7 +48,10 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public float drag;
-		public bool isKinematic, useGravity;
+		public bool useGravity;
+		bool kinematic;
+		/// <summary>A body made kinematic stops: it keeps no velocity for when it is moved by physics again.</summary>
+		public bool isKinematic { get { return kinematic; } set { kinematic = value; if (value) velocity = Vector3.zero; } }
 		public RigidbodyConstraints constraints;
 	}
 
