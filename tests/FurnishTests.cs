@@ -43,15 +43,13 @@ public class FurnishTests
 		return new Vector2(p.x, Engine.screenHeight - p.y);
 	}
 
-	static Touch Finger(int id, Vector2 gui, TouchPhase phase) { return new Touch { fingerId = id, position = new Vector2(gui.x, Engine.screenHeight - gui.y), phase = phase }; }
-
 	/// <summary>A finger drags from one point of the room to another on screen and rests there a second before it lifts.</summary>
 	static void Drag(Vector3 from, Vector3 to)
 	{
 		Vector2 a = Gui(from), b = Gui(to);
-		Engine.QueueTouches(Finger(0, a, TouchPhase.Began));
-		for (int i = 1; i <= 40; i++) Engine.QueueTouches(Finger(0, Vector2.Lerp(a, b, i / 10f), i < 10 ? TouchPhase.Moved : TouchPhase.Stationary));
-		Engine.QueueTouches(Finger(0, b, TouchPhase.Ended));
+		Engine.QueueTouches(Engine.Finger(0, a, TouchPhase.Began));
+		for (int i = 1; i <= 40; i++) Engine.QueueTouches(Engine.Finger(0, Vector2.Lerp(a, b, i / 10f), i < 10 ? TouchPhase.Moved : TouchPhase.Stationary));
+		Engine.QueueTouches(Engine.Finger(0, b, TouchPhase.Ended));
 		Harness.Run("wait 1");
 	}
 
@@ -93,16 +91,22 @@ public class FurnishTests
 		Assert.True(PhotoManager.photoLoaded);
 	}
 
-	[Fact]
-	public void EditingASavedRoomPlacesItsSavedPieces()
+	/// <summary>Saves a blue sofa module at (0.5, 0.4, 2) into sample room 6.</summary>
+	static void SaveSofaInRoomSix(HostSettings s)
 	{
-		HostSettings s = null;
-		Start(x => s = x);
 		using (SQLiteConnection con = new SQLiteConnection("Data Source=" + Path.Combine(s.data, "saveData", "Save.db")))
 		{
 			con.Open();
 			new SQLiteCommand("INSERT INTO SaveInteractiveObject(Sceneid,ProductId,subId,PositionX,PositionY,PositionZ,RotationX,RotationY,RotationZ,RotationW,MaterialId) VALUES (6,101,0,0.5,0.4,2,0,0,0,1,2)", con).ExecuteNonQuery();
 		}
+	}
+
+	[Fact]
+	public void EditingASavedRoomPlacesItsSavedPieces()
+	{
+		HostSettings s = null;
+		Start(x => s = x);
+		SaveSofaInRoomSix(s);
 		Assert.Contains("Scene VisualizeSzene", Harness.Run("tap Visualisieren", "tap 06.10.2013", "tap 06.10.2013", "tap Bearbeiten"));
 		GameObject sofa = Assert.Single(InstantiateManager.objectList);
 		Assert.Equal("101_0", sofa.name);
@@ -149,11 +153,7 @@ public class FurnishTests
 	{
 		HostSettings s = null;
 		Start(x => { s = x; x.platform = RuntimePlatform.WindowsPlayer; });
-		using (SQLiteConnection con = new SQLiteConnection("Data Source=" + Path.Combine(s.data, "saveData", "Save.db")))
-		{
-			con.Open();
-			new SQLiteCommand("INSERT INTO SaveInteractiveObject(Sceneid,ProductId,subId,PositionX,PositionY,PositionZ,RotationX,RotationY,RotationZ,RotationW,MaterialId) VALUES (6,101,0,0,0.4,2,0,0,0,1,0)", con).ExecuteNonQuery();
-		}
+		SaveSofaInRoomSix(s);
 		// the album page's thumbnails read touches only: the scene page opens as a tap on one opens it
 		Harness.Run("tap Visualisieren");
 		ActiveObjects.scene = 6;
@@ -163,7 +163,7 @@ public class FurnishTests
 		Vector2 a = Gui(sofa.position - new Vector3(0, 0.3f, 0)), b = Gui(sofa.position + new Vector3(-1, -0.3f, 0));
 		Harness.Run(string.Format("drag {0} {1} {2} {3}", a.x, a.y, b.x, b.y));
 		// released at once, it slides on until it is within the slide's stop distance (the root of 0.2) of the cursor
-		Assert.InRange(sofa.position.x, -1, -1 + Mathf.Sqrt(0.2f));
+		Assert.InRange(sofa.position.x, -0.5f, -0.5f + Mathf.Sqrt(0.2f));
 		Assert.Equal(new Vector2(0.4f, 2), new Vector2(sofa.position.y, sofa.position.z));
 		// the right button takes the piece at its grab point and carries that point a quarter turn round the centre
 		RaycastHit hit;

@@ -46,7 +46,8 @@ namespace UnityEngine
 			QueueTouches(Finger(0, first, TouchPhase.Ended));
 		}
 
-		static Touch Finger(int id, Vector2 gui, TouchPhase phase) { return new Touch { fingerId = id, position = new Vector2(gui.x, screenHeight - gui.y), phase = phase }; }
+		/// <summary>A touch of finger id at GUI coordinates (top-left origin), for QueueTouches.</summary>
+		public static Touch Finger(int id, Vector2 gui, TouchPhase phase) { return new Touch { fingerId = id, position = new Vector2(gui.x, screenHeight - gui.y), phase = phase }; }
 
 		/// <summary>Queues one frame holding exactly these touches (screen coordinates, bottom-left origin); the mouse follows the first.</summary>
 		public static void QueueTouches(params Touch[] touches)
