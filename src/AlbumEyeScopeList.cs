@@ -218,8 +218,6 @@ public class AlbumEyeScopeList {
 	
 			case InputState.Ended:
 				if (inActivInputDown && sliderRect.Contains(InputPos)) {
-					inActivInputDown = false;
-
 					//set it to slidin, ready to be reactivated
 					dragposition = -InputPos.x;
 
@@ -227,6 +225,8 @@ public class AlbumEyeScopeList {
 						OnReactivateList(actualPostion.listLevel);
 					}
 				}
+				// Any release ends the press, on the strip or off it.
+				inActivInputDown = false;
 				break;
 
 			case InputState.None:
@@ -381,10 +381,10 @@ public class AlbumEyeScopeList {
 				}
 			}
 			
-			// A button with zero height ends the whole draw loop, so later buttons are not drawn
-			// in this frame.
+			// A button with zero height has no image and no place in the strip; it is skipped and
+			// the later buttons are still drawn.
 			if (navigationButtons[i].buttonRect.height == 0) {
-				return;
+				continue;
 			}
 			GUI.Box(navigationButtons[i].buttonRect, string.Empty, "NavigationButton");
 			if (navigationButtons[i].content.img != null) {

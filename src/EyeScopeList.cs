@@ -251,8 +251,6 @@ public class EyeScopeList
 			case InputState.Ended:
 				if(inActivInputDown && sliderRect.Contains(InputPos))
 				{
-					inActivInputDown = false;
-
 					// The offset is set to the negative of the tap x, so the strip opens shifted
 					// left by that many pixels.
 					dragposition = -InputPos.x;
@@ -260,6 +258,8 @@ public class EyeScopeList
                     if (OnReactivateList != null)
                         OnReactivateList(actualPostion.listLevel);
 				}
+				// Any release ends the press, on the strip or off it.
+				inActivInputDown = false;
 				break;
 			
 			case InputState.None:
@@ -438,10 +438,10 @@ public class EyeScopeList
 				}
 			}
 			
-			// A button with zero height is taken as the first unlaid one, and drawing stops there
-			// for the rest of the list.
+			// A button with zero height has not been laid out yet; it is skipped and the later
+			// buttons are still drawn.
 			if(navigationButtons[i].buttonRect.height == 0)
-				return;
+				continue;
 
 			GUI.Box(navigationButtons[i].buttonRect, string.Empty, "NavigationButton");
 

@@ -127,10 +127,10 @@ public class GUIDesignerPage : GUIPage {
 	}
 	
 	IEnumerator SwitchImages() {
-		SwitchimgCounter = 0;
+		SwitchimgCounter = -1;
 		
 		while (GuiActive) {
-		// Index wraps to 0 at the image count, so with 3 photos it runs 1, 2, 0, 1. The first
+		// Index wraps to 0 at the image count, so with 3 photos it runs 0, 1, 2, 0. The first
 		// photo is shown for 3 seconds before it moves on.
 		SwitchimgCounter++;
 			if (SwitchimgCounter >= designerInfos.designerImage.Length) {
@@ -242,7 +242,7 @@ public class GUIDesignerPage : GUIPage {
 		// Bar height in pixels, never shorter than the bar's width.
 		percentage = Mathf.Max( percentage = percentage * textRect.height , sliderRect.width);
 		
-		sliderRect = new Rect( sliderRect.x , Mathf.Clamp (textRect.y  + -1 * variableTextRect.y, textRect.y, textRect.y + textRect.height - percentage), sliderRect.width , percentage );
+		sliderRect = new Rect( sliderRect.x , Mathf.Clamp (textRect.y  + -1 * variableTextRect.y * textRect.height / variableTextRect.height, textRect.y, textRect.y + textRect.height - percentage), sliderRect.width , percentage );
 	}
 	
 	void OnGUI () {

@@ -115,9 +115,9 @@ public class GUIFurnitureMenu : GUIPage {
 	}
 	
 	void Update () {
-		if (Input.GetMouseButtonUp(0)) {
-			// Any mouse or touch release ends the keep-photo prompt for the rest of this page's
-			// life, so a tap anywhere counts as Yes.
+		if (Input.GetMouseButtonUp(0) && !takeNewPictureButtonRect.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y))) {
+			// Any mouse or touch release but one on the take-new-picture button ends the keep-photo
+			// prompt for the rest of this page's life, so a tap anywhere else counts as Yes.
 			deciceImageKeep = true;
 		}
 	}

@@ -126,6 +126,12 @@ public class GUIMainMenu : GUIPage {
 		NewsLoader.OnNewsLoadfailed -= NewsFailed;
 	}
 	
+	// A menu destroyed before the news arrive leaves no handler on the static events.
+	protected override void UnregisterListeners(){
+		NewsLoader.OnNewsLoaded  -= NewsLoaded;
+		NewsLoader.OnNewsLoadfailed -= NewsFailed;
+	}
+	
 
 
 	void OnGUI () {

@@ -254,7 +254,10 @@ public class GUIPage : MonoBehaviour
 		// Escape is the device back key and Menu goes home; both are ignored once androidKeyLock
 		// is set.
 		if (Input.GetKeyUp(KeyCode.Escape) && !androidKeyLock)
+		{
+			androidKeyLock = true;
 			az.Backwards();
+		}
 		else if (Input.GetKeyUp(KeyCode.Menu) && !androidKeyLock)
 		{
 			androidKeyLock = true;

@@ -354,10 +354,10 @@ public class GUIProductPage : GUIPage {
 		}
 
 		// Zooming out is capped at 2.5 × the minimum field of view or 65°, whichever is smaller.
-		// The view starts at 1.7 × the minimum.
+		// The view starts at 1.7 × the minimum, within that cap.
 		fovMax = Mathf.Min(2.5f*fovMin,65);
 
-		camera.fieldOfView = fovMin*1.7f;
+		camera.fieldOfView = Mathf.Min(fovMin*1.7f, fovMax);
 	}
 
 	void Update () {
@@ -542,7 +542,7 @@ public class GUIProductPage : GUIPage {
 		sliderWidth = Mathf.Max(sliderWidth, sliderRect.width);
 		
 		sliderRect = new Rect(sliderRect.x, 
-		                      Mathf.Clamp(textRect.y+(-1f*variableTextRect.y), textRect.y, textRect.y+textRect.height-(sliderWidth)), 
+		                      Mathf.Clamp(textRect.y+(-1f*variableTextRect.y)*textRect.height/variableTextRect.height, textRect.y, textRect.y+textRect.height-(sliderWidth)), 
 		                      sliderRect.width, 
 		                      sliderWidth);
 	}
@@ -649,8 +649,8 @@ public class GUIProductPage : GUIPage {
 				if( GUI.Button(colorRect,string.Empty, "ColorPicker")){
 					for(int j=0;j<picker.Length;j++){
 						picker[j].SetMaterial(i);
-						SwitchColorBar();
 					}
+					SwitchColorBar();
 				}
 			}
 		}

@@ -178,6 +178,7 @@ public class GUISceneInfoPage : GUIPage {
 			else
 			{
 				Backwards();
+				yield break;
 			}
 		}
 
@@ -202,7 +203,7 @@ public class GUISceneInfoPage : GUIPage {
 			{
 				if(Input.GetMouseButtonUp(0))
 				{
-					if(sceneImageRect.Contains(Input.mousePosition) && !sendButtonMailRect.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)))
+					if(sceneImageRect.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)) && !sendButtonMailRect.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)))
 						sendMenu = false;
 				}
 				return;
@@ -484,8 +485,8 @@ public class GUISceneInfoPage : GUIPage {
 	protected override void UnregisterListeners() {
 	
 		// The texture is destroyed explicitly because textures created at runtime are not freed
-		// with the page.
-		if(sceneImage != null)
+		// with the page; SaveManager's saved image is not this page's to destroy.
+		if(sceneImage != null && sceneImage != SaveManager.savedImage)
 			DestroyImmediate(sceneImage, true);
 	}
 

@@ -17,10 +17,10 @@ public class GUIShopPage : GUIPage
     Rect variableOpeningRect;
     Rect sliderRect;
     /// <summary>
-    /// -1 keeps the black overlay hidden at startup; OnGUI shows it for 2 seconds after
+    /// -2 keeps the black overlay hidden at startup; OnGUI shows it for 2 seconds after
     /// blackoutTime.
     /// </summary>
-    float blackoutTime = -1;
+    float blackoutTime = -2;
 	Rect locationButtonRect;
 	Rect shopListButtonrect;
 	Rect mailButtonRect;
@@ -127,7 +127,8 @@ public class GUIShopPage : GUIPage
 	IEnumerator SwitchImages()
 	{
 		GuiActive = true;
-		SwitchimgCounter = 0;
+		// The first step raises it to 0, so the first photo is shown first.
+		SwitchimgCounter = -1;
 		while (GuiActive) 
 		{
 			SwitchimgCounter ++;
@@ -267,12 +268,12 @@ public class GUIShopPage : GUIPage
 	/// </summary>
 	void RecalcSliderRect()
 	{
-		float sliderHeight = textRect.height / (variableAdressRect.height + variableDescriptionRect.height);
-		sliderHeight = Mathf.Clamp((textRect.height - variableAdressRect.y) / (variableAdressRect.height + variableDescriptionRect.height),0, sliderHeight);
-		sliderHeight = Mathf.Clamp((variableAdressRect.y + (variableAdressRect.height + variableDescriptionRect.height)) / (variableAdressRect.height + variableDescriptionRect.height),0, sliderHeight);
+		float sliderHeight = textRect.height / (variableAdressRect.height + variableOpeningRect.height + variableDescriptionRect.height);
+		sliderHeight = Mathf.Clamp((textRect.height - variableAdressRect.y) / (variableAdressRect.height + variableOpeningRect.height + variableDescriptionRect.height),0, sliderHeight);
+		sliderHeight = Mathf.Clamp((variableAdressRect.y + (variableAdressRect.height + variableOpeningRect.height + variableDescriptionRect.height)) / (variableAdressRect.height + variableOpeningRect.height + variableDescriptionRect.height),0, sliderHeight);
 		sliderHeight *= textRect.height;
 		sliderHeight = Mathf.Max(sliderHeight, sliderRect.width);
-		sliderRect = new Rect(sliderRect.x, Mathf.Clamp(textRect.y + (-1) * variableAdressRect.y, textRect.y, textRect.y + textRect.height - sliderHeight), sliderRect.width, sliderHeight);
+		sliderRect = new Rect(sliderRect.x, Mathf.Clamp(textRect.y + (-1) * variableAdressRect.y * textRect.height / (variableAdressRect.height + variableOpeningRect.height + variableDescriptionRect.height), textRect.y, textRect.y + textRect.height - sliderHeight), sliderRect.width, sliderHeight);
 	}
 	
 	void OnGUI()

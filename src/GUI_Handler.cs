@@ -370,9 +370,9 @@ public class GUI_Handler : MonoBehaviour
 	
 	IEnumerator LoadCameraScene()
 	{
-		// RemoveAt(i) moves the next page down into index i before i is increased, so this loop
-		// removes only every second page above the top.
-		for(int i=1; i < lastPage.Count; i++)
+		// Runs from the end so RemoveAt(i) shifts no page still to visit; every page under the top
+		// one is removed.
+		for(int i = lastPage.Count - 1; i > 0; i--)
 		{
 			lastPage[i].pageObject.active = true;
 			Destroy(lastPage[i].pageObject);

@@ -69,7 +69,8 @@ public class SaveScenePoint : INavigationPoint {
 	public void LoadImage(){}
 	
 	public void Destroy(){
-		if(_img != null){
+		// The download placeholder is shared by every point and is left alone.
+		if(_img != null && _img != DownloadManager.DownloadImage){
 			// The true argument also destroys the texture if it is an asset.
 			UnityEngine.Object.DestroyImmediate(_img, true);
 		}

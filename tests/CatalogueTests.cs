@@ -90,11 +90,12 @@ public class CatalogueTests
 		Harness.Run("drag 200 300 300 300");
 		Assert.True(Quaternion.Angle(before, model.localRotation) > 45);
 
-		// the colour bar: two columns of swatches; the second one is red
+		// the colour bar: two columns of swatches; the second one is red, for the sofa and its stool alike, and the pick closes the bar
 		Harness.Run("tap [colorWheelLogo]", "tap 101 286");
-		ColorPicker picker = model.GetComponentsInChildren<ColorPicker>().Single();
-		Assert.Equal(1, picker.selectedColor);
-		Assert.StartsWith("Stoff Rot", picker.AffectedRendererObject.materials[0].name);
+		ColorPicker[] pickers = model.GetComponentsInChildren<ColorPicker>();
+		Assert.Equal(2, pickers.Length);
+		Assert.All(pickers, p => Assert.StartsWith("Stoff Rot", p.AffectedRendererObject.materials[0].name));
+		Assert.DoesNotContain(Engine.drawn, r => r.style == "ColorBar");
 
 		Harness.Run("tap Online kaufen");
 		Assert.Equal("https://example.org/shop/de/ar-01", EtceteraAndroid.webView[1]);

@@ -74,6 +74,8 @@ public class FurnishTests
 		Assert.Equal(new Color(100f / 255, 0, 50f / 255, 1), PhotoManager.imageColor);
 		Assert.Equal(50f / 255, PhotoManager.imageBrightness, 5);
 		Assert.Equal((100f / 255 + 1.7f) / 3, ((Light)UnityEngine.Object.FindObjectOfType(typeof(Light))).color.r, 3);
+		// the prompt's other answer takes the photo again and asks again
+		Assert.Contains("Box \"Foto behalten?\"", Harness.Run("tap Neues Foto aufnehmen"));
 		Assert.DoesNotContain("Foto behalten?", Harness.Run("tap Ja"));
 	}
 

@@ -87,6 +87,32 @@ public class RoomsTests
 	}
 
 	[Fact]
+	public void AnAlbumWithoutItsThumbnailKeepsTheSharedPlaceholderAfterThePageCloses()
+	{
+		Harness.Start();
+		File.Delete(FillSaveDatabase() + "1/Scene1/ThumbImage.jpg");
+		Harness.Run("tap Visualisieren", "wait 1");
+		Assert.Contains(Engine.drawn, r => r.kind == "DrawTexture" && r.image == DownloadManager.DownloadImage);
+		Harness.Run("key Escape");
+		Assert.True(DownloadManager.DownloadImage);
+	}
+
+	[Fact]
+	public void ASecondBackWhileTheSavedRoomSlidesOutNeitherHoldsItNorGoesFurther()
+	{
+		Harness.Start();
+		FillSaveDatabase();
+		Harness.Run("tap Visualisieren", "tap " + Header(Day1), "wait 1", "tap " + Header(Day1), "wait 1");
+		Assert.Equal(GUIPageToOpen.SceneInfo, Top());
+		// the second press comes while the page slides out, a second after the first it is gone
+		Engine.Key(KeyCode.Escape);
+		Engine.RunSeconds(0.5f);
+		Engine.Key(KeyCode.Escape);
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(GUIPageToOpen.SceneNavigation, Top());
+	}
+
+	[Fact]
 	public void HelpShowsTheTextForThePageUnderItAndATapClosesIt()
 	{
 		Harness.Start();
