@@ -199,7 +199,6 @@ public class WebUpdateManager : MonoBehaviour {
 
     bool CreateProductObject(Hashtable table) {
         try {
-            DatabaseManager.ClearProductTable();
             int productCount = int.Parse((((IDictionary)(table["data"])))["products_count"] as string);
             ProductObject[] products = new ProductObject[productCount];
             for(int i = 0; i < productCount; i++) {
@@ -238,6 +237,7 @@ public class WebUpdateManager : MonoBehaviour {
                 products[i].image_path = tmp["product_image_path"] as string;
                 products[i].date_change = tmp["date_change"] as string;
             }
+            DatabaseManager.ClearProductTable();
             DatabaseManager.SaveProducts(products);
         } catch(Exception e) {
             Debug.Log(e.Message);
@@ -247,7 +247,6 @@ public class WebUpdateManager : MonoBehaviour {
     }
     bool CreateNavigationMenuObject(Hashtable table) {
         try {
-            DatabaseManager.ClearNavigationTable();
             int navigationCount = int.Parse((((IDictionary)(table["data"])))["navigationinfos_count"] as string);
             NavigationMenuObject[] navigationMenus = new NavigationMenuObject[navigationCount];
             for(int i = 0; i < navigationCount; i++) {
@@ -279,6 +278,7 @@ public class WebUpdateManager : MonoBehaviour {
                 navigationMenus[i].header_en = tmp["header_en"] as string;
                 navigationMenus[i].menu_item = tmp["menu_item"] as string;
             }
+            DatabaseManager.ClearNavigationTable();
             DatabaseManager.SaveNavigationMenu(navigationMenus);
         }catch(Exception e) {
             Debug.Log(e.Message);
@@ -288,7 +288,6 @@ public class WebUpdateManager : MonoBehaviour {
     }
     bool CreateNavigationLinkObject(Hashtable table) {
         try {
-            DatabaseManager.ClearNavigationLinkTable();
             int linkCount = int.Parse((((IDictionary)(table["data"])))["navigationproducts_count"] as string);
             NavigationLinkObject[] navigationLinks = new NavigationLinkObject[linkCount];
             for(int i = 0; i < linkCount; i++) {
@@ -311,6 +310,7 @@ public class WebUpdateManager : MonoBehaviour {
                 navigationLinks[i].intern_ID = foo;
                 navigationLinks[i].designer_ID = int.Parse(tmp["designer_ID"] as string);
             }
+            DatabaseManager.ClearNavigationLinkTable();
             DatabaseManager.SaveNavigationLink(navigationLinks);
         }catch(Exception e) {
             Debug.Log(e.Message);
@@ -320,7 +320,6 @@ public class WebUpdateManager : MonoBehaviour {
     }
     bool CreateDesignerObject(Hashtable table) {
         try {
-            DatabaseManager.ClearDesignerTable();
             int designerCount = int.Parse((((IDictionary)(table["data"])))["designers_count"] as string);
             DesignerObject[] designers = new DesignerObject[designerCount];
             for(int i = 0; i < designerCount; i++) {
@@ -342,6 +341,7 @@ public class WebUpdateManager : MonoBehaviour {
                 int.TryParse(tmp["designer_image_version"] as string, out foo);
                 designers[i].designer_image_version = foo;
             }
+            DatabaseManager.ClearDesignerTable();
             DatabaseManager.SaveDesigners(designers);
         }catch(Exception e) {
             Debug.Log(e.Message);
@@ -351,7 +351,6 @@ public class WebUpdateManager : MonoBehaviour {
     }
     bool CreateShopObject(Hashtable table) {
         try {
-            DatabaseManager.ClearShopsTable();
             int shopCount = int.Parse((((IDictionary)(table["data"])))["shops_count"] as string);
             ShopObject[] shops = new ShopObject[shopCount];
             for(int i = 0; i < shopCount; i++) {
@@ -392,6 +391,7 @@ public class WebUpdateManager : MonoBehaviour {
                 shops[i].shop_image_path = tmp["shop_image_path"] as string;
                 shops[i].shop_image_version = int.Parse(tmp["shop_image_version"] as string);
             }
+            DatabaseManager.ClearShopsTable();
             DatabaseManager.SaveShops(shops);
         }catch(Exception e) {
             Debug.Log(e.Message);

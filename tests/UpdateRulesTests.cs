@@ -20,6 +20,14 @@ public class UpdateRulesTests
 		}
 	}
 
+	// Has WebUpdateManager store the reply's data through one of its Create...Object methods; says whether it did.
+	static bool Create(string method, string reply)
+	{
+		WebUpdateManager update = new GameObject("update").AddComponent<WebUpdateManager>();
+		return (bool)typeof(WebUpdateManager).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+			.Invoke(update, new object[] { JsonFx.Json.JsonReader.Deserialize<Hashtable>(reply) });
+	}
+
 	// The signature covers the text of "data" as JsonHelper slices it out of the reply.
 	[Theory]
 	[InlineData("", "{\"a\":{\"b\":\"1\"}}", "", true)]
@@ -35,21 +43,31 @@ public class UpdateRulesTests
 	}
 
 	// WebUpdateManager reads objects as IDictionary, arrays as object[] and every count and value as a
-	// string; a reply of another shape stores nothing, as the table is cleared before it is read.
+	// string; a reply of another shape stores nothing and leaves the four products stored before.
 	[Theory]
 	[InlineData("\"1\"", "\"7\"", 1)]
-	[InlineData("1", "\"7\"", 0)]
-	[InlineData("\"1\"", "7", 0)]
+	[InlineData("1", "\"7\"", 4)]
+	[InlineData("\"1\"", "7", 4)]
 	public void ProductsAreReadFromStringsOnly(string count, string id, int rows)
 	{
 		HostSettings s = Harness.Start();
 		string reply = "{\"data\":{\"products_count\":" + count + ",\"products\":[{\"ID_intern\":" + id +
 			",\"product_activated\":\"1\",\"modell_version\":\"0\",\"image_version\":\"0\"}]}}";
-		WebUpdateManager update = new GameObject("update").AddComponent<WebUpdateManager>();
-		bool read = (bool)typeof(WebUpdateManager).GetMethod("CreateProductObject", BindingFlags.NonPublic | BindingFlags.Instance)
-			.Invoke(update, new object[] { JsonFx.Json.JsonReader.Deserialize<Hashtable>(reply) });
-		Assert.Equal(rows == 1, read);
+		Assert.Equal(rows == 1, Create("CreateProductObject", reply));
 		Assert.StartsWith(rows + ",", Counts(s.data));
+	}
+
+	// A record with a field missing (a shop without coordinates, ...) stores nothing and leaves the table as it was.
+	[Theory]
+	[InlineData("CreateDesignerObject", "designers", "{\"designer_ID\":\"7\"}")]
+	[InlineData("CreateShopObject", "shops", "{\"shop_ID\":\"7\",\"shop_activated\":\"1\"}")]
+	[InlineData("CreateNavigationMenuObject", "navigationinfos", "{\"navigation_ID\":\"7\"}")]
+	[InlineData("CreateNavigationLinkObject", "navigationproducts", "{\"ID_intern_navigation\":\"7\"}")]
+	public void ARecordWithAFieldMissingLeavesItsTable(string method, string list, string record)
+	{
+		HostSettings s = Harness.Start();
+		Assert.False(Create(method, "{\"data\":{\"" + list + "_count\":\"1\",\"" + list + "\":[" + record + "]}}"));
+		Assert.Equal("4,2,3,9,11", Counts(s.data));
 	}
 
 	// The stored version text beside a download, the asked version, whether that one is newer.
