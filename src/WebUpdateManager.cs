@@ -94,6 +94,9 @@ public class WebUpdateManager : MonoBehaviour {
 
             if(table != null) {
                 success = CreateProductObject(table);
+                if(!success) {
+                    ErrorHandler.reportDatabaseError(false);
+                }
             }
             else
             {
