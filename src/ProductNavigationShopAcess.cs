@@ -36,11 +36,11 @@ public class ProductNavigationShopAcess {
         con.Open();
         command = con.CreateCommand();
         command.CommandText = "CREATE TABLE IF NOT EXISTS ProductList(\tID_intern INTEGER PRIMARY KEY,product_ID TEXT," +
-                                                                    "product_activated BOOLEAN,product_name_de STRING,product_name_fr STRING,product_name_it STRING," +
-                                                                    "product_header_de STRING,product_header_fr STRING,product_header_it STRING,product_designer STRING," +
-                                                                    "designer_ID INTEGER,product_price STRING,product_description_de STRING,product_description_fr STRING," +
-                                                                    "product_description_it STRING,URL_de STRING,URL_fr STRING,URL_it STRING,modell_version NUMBER," +
-                                                                    "modell_path STRING,image_version NUMBER,image_path STRING,date_change TIMESTAMP);" +
+                                                                    "product_activated BOOLEAN,product_name_de TEXT,product_name_fr TEXT,product_name_it TEXT," +
+                                                                    "product_header_de TEXT,product_header_fr TEXT,product_header_it TEXT,product_designer TEXT," +
+                                                                    "designer_ID INTEGER,product_price TEXT,product_description_de TEXT,product_description_fr TEXT," +
+                                                                    "product_description_it TEXT,URL_de TEXT,URL_fr TEXT,URL_it TEXT,modell_version NUMBER," +
+                                                                    "modell_path TEXT,image_version NUMBER,image_path TEXT,date_change TIMESTAMP);" +
                                "CREATE TABLE IF NOT EXISTS designers(\tdesigner_ID INTEGER PRIMARY KEY,designer_name TEXT,designer_header TEXT," +
                                                                         "designer_activated BOOl,designer_description_de TEXT,designer_description_fr TEXT,designer_description_it TEXT," +
                                                                         "designer_image_version NUMBER,designer_image_path TEXT);" +
@@ -73,11 +73,11 @@ public class ProductNavigationShopAcess {
         command = con.CreateCommand();
         command.CommandText = "DROP TABLE IF EXISTS ProductList; " +
                               " CREATE TABLE ProductList(\tID_intern INTEGER PRIMARY KEY,product_ID TEXT," +
-                                                                "product_activated BOOLEAN,product_name_de STRING,product_name_fr STRING,product_name_it STRING," +
-                                                                "product_header_de STRING,product_header_fr STRING,product_header_it STRING,product_designer STRING," +
-                                                                "designer_ID INTEGER,product_price STRING,product_description_de STRING,product_description_fr STRING," +
-                                                                "product_description_it STRING,URL_de STRING,URL_fr STRING,URL_it STRING,modell_version NUMBER," +
-                                                                "modell_path STRING,image_version NUMBER,image_path STRING,date_change TIMESTAMP);";
+                                                                "product_activated BOOLEAN,product_name_de TEXT,product_name_fr TEXT,product_name_it TEXT," +
+                                                                "product_header_de TEXT,product_header_fr TEXT,product_header_it TEXT,product_designer TEXT," +
+                                                                "designer_ID INTEGER,product_price TEXT,product_description_de TEXT,product_description_fr TEXT," +
+                                                                "product_description_it TEXT,URL_de TEXT,URL_fr TEXT,URL_it TEXT,modell_version NUMBER," +
+                                                                "modell_path TEXT,image_version NUMBER,image_path TEXT,date_change TIMESTAMP);";
         command.ExecuteNonQuery();
         con.Close();
     }

@@ -178,6 +178,16 @@ public class CatalogueTests
 		Assert.Equal(new[] { LinkedObj.Designer, LinkedObj.Product, LinkedObj.Shop, LinkedObj.Navigation }, points.Select(p => p.linkedObject));
 	}
 
+	// Texts that look like numbers (a model name, a price) are read back as they were saved.
+	[Fact]
+	public void ProductTextsThatLookLikeNumbersAreReadBackAsSaved()
+	{
+		ProductNavigationShopAcess db = Content();
+		db.SaveProductInformation(new ProductObject { ID_intern = 105, product_header_de = "606", product_price = "1890.00" });
+		ProductObject product = db.ReadProductInformation(105);
+		Assert.Equal("606 1890.00", product.product_header_de + " " + product.product_price);
+	}
+
 	// A thumbnail bundle: stored version text (with a local copy unless it is a NOTEXIST mark), asked version,
 	// whether the backend answers, and what comes of it.
 	[Theory]
