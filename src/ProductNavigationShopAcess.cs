@@ -251,37 +251,45 @@ public class ProductNavigationShopAcess {
 
         // ID_intern is the primary key, so the loop runs at most once. With no matching row, only
         // ID_intern is set and every other field keeps its default.
-        using (SQLiteDataReader r = command.ExecuteReader())
+        try
         {
-            while (r.Read())
+            using (SQLiteDataReader r = command.ExecuteReader())
             {
-                // Indices follow the column order of CREATE TABLE ProductList; index 0 is
-                // ID_intern. Inserting a column anywhere but at the end shifts every index after
-                // it.
-                if (!r.IsDBNull(1)) returnObj.product_ID = r.GetString(1);
-                if (!r.IsDBNull(2)) returnObj.product_activated = r.GetBoolean(2);
-                if (!r.IsDBNull(3)) returnObj.product_name_de = r.GetString(3);
-                if (!r.IsDBNull(4)) returnObj.product_name_fr = r.GetString(4);
-                if (!r.IsDBNull(5)) returnObj.product_name_it = r.GetString(5);
-                if (!r.IsDBNull(6)) returnObj.product_header_de = r.GetString(6);
-                if (!r.IsDBNull(7)) returnObj.product_header_fr = r.GetString(7);
-                if (!r.IsDBNull(8)) returnObj.product_header_it = r.GetString(8);
-                if (!r.IsDBNull(9)) returnObj.product_designer = r.GetString(9);
-                if (!r.IsDBNull(10)) returnObj.designer_ID = r.GetInt32(10);
-                if (!r.IsDBNull(11)) returnObj.product_price = r.GetString(11);
-                if (!r.IsDBNull(12)) returnObj.product_description_de = r.GetString(12);
-                if (!r.IsDBNull(13)) returnObj.product_description_fr = r.GetString(13);
-                if (!r.IsDBNull(14)) returnObj.product_description_it = r.GetString(14);
-                if (!r.IsDBNull(15)) returnObj.URL_de = r.GetString(15);
-                if (!r.IsDBNull(16)) returnObj.URL_fr = r.GetString(16);
-                if (!r.IsDBNull(17)) returnObj.URL_it = r.GetString(17);
-                if (!r.IsDBNull(18)) returnObj.modell_version = r.GetInt32(18);
-                if (!r.IsDBNull(19)) returnObj.modell_path = r.GetString(19);
-                if (!r.IsDBNull(20)) returnObj.image_version = r.GetInt32(20);
-                // Column 22, date_change, is not read back.
-                if (!r.IsDBNull(21)) returnObj.image_path = r.GetString(21);
+                while (r.Read())
+                {
+                    // Indices follow the column order of CREATE TABLE ProductList; index 0 is
+                    // ID_intern. Inserting a column anywhere but at the end shifts every index after
+                    // it.
+                    if (!r.IsDBNull(1)) returnObj.product_ID = r.GetString(1);
+                    if (!r.IsDBNull(2)) returnObj.product_activated = r.GetBoolean(2);
+                    if (!r.IsDBNull(3)) returnObj.product_name_de = r.GetString(3);
+                    if (!r.IsDBNull(4)) returnObj.product_name_fr = r.GetString(4);
+                    if (!r.IsDBNull(5)) returnObj.product_name_it = r.GetString(5);
+                    if (!r.IsDBNull(6)) returnObj.product_header_de = r.GetString(6);
+                    if (!r.IsDBNull(7)) returnObj.product_header_fr = r.GetString(7);
+                    if (!r.IsDBNull(8)) returnObj.product_header_it = r.GetString(8);
+                    if (!r.IsDBNull(9)) returnObj.product_designer = r.GetString(9);
+                    if (!r.IsDBNull(10)) returnObj.designer_ID = r.GetInt32(10);
+                    if (!r.IsDBNull(11)) returnObj.product_price = r.GetString(11);
+                    if (!r.IsDBNull(12)) returnObj.product_description_de = r.GetString(12);
+                    if (!r.IsDBNull(13)) returnObj.product_description_fr = r.GetString(13);
+                    if (!r.IsDBNull(14)) returnObj.product_description_it = r.GetString(14);
+                    if (!r.IsDBNull(15)) returnObj.URL_de = r.GetString(15);
+                    if (!r.IsDBNull(16)) returnObj.URL_fr = r.GetString(16);
+                    if (!r.IsDBNull(17)) returnObj.URL_it = r.GetString(17);
+                    if (!r.IsDBNull(18)) returnObj.modell_version = r.GetInt32(18);
+                    if (!r.IsDBNull(19)) returnObj.modell_path = r.GetString(19);
+                    if (!r.IsDBNull(20)) returnObj.image_version = r.GetInt32(20);
+                    // Column 22, date_change, is not read back.
+                    if (!r.IsDBNull(21)) returnObj.image_path = r.GetString(21);
+                }
+                r.Close();
             }
-            r.Close();
+        }
+        catch (System.Exception e)
+        {
+            Debug.Log(e);
+            DatabaseManager.DataBaseFatalError(con);
         }
 
         con.Close();
@@ -956,35 +964,37 @@ public class ProductNavigationShopAcess {
         SQLiteCommand commandProduct = new SQLiteCommand("Select ID_intern, product_header_" + returnLanguageNav + ", image_path, image_version, modell_path FROM ProductList WHERE ID_intern = @intern_ID AND product_activated = '1' AND modell_path IS NOT NULL", con);
         commandProduct.Parameters.Add(new SQLiteParameter("@intern_ID"));
         int counter = 0;
-        using (SQLiteDataReader rLinking = commandLinking.ExecuteReader())
+        try
         {
-            while (rLinking.Read())
+            using (SQLiteDataReader rLinking = commandLinking.ExecuteReader())
             {
-                // we only want products
-                if (rLinking.GetInt32(0) != 0)
+                while (rLinking.Read())
                 {
-                    commandProduct.Parameters["@intern_ID"].Value = rLinking.GetInt32(0);
-                    using (SQLiteDataReader r = commandProduct.ExecuteReader())
+                    // we only want products
+                    if (rLinking.GetInt32(0) != 0)
                     {
-                        while (r.Read())
+                        commandProduct.Parameters["@intern_ID"].Value = rLinking.GetInt32(0);
+                        using (SQLiteDataReader r = commandProduct.ExecuteReader())
                         {
-                            //NavigationPoints without image aren't shown in the app!
-                            if (r.IsDBNull(2) || r.GetString(2) == string.Empty || r.GetString(4) == string.Empty) continue;
+                            while (r.Read())
+                            {
+                                //NavigationPoints without image aren't shown in the app!
+                                if (r.IsDBNull(2) || r.GetString(2) == string.Empty || r.GetString(4) == string.Empty) continue;
 
-                            returnObj.Add(new NavigationPoint());
-                            returnObj[counter].idToOpen = r.GetInt32(0);
-                            if (!r.IsDBNull(1)) returnObj[counter].header = r.GetString(1);
-                            returnObj[counter].imgPath = r.GetString(2);
-                            returnObj[counter].imgVersion = r.GetInt32(3);
-                            returnObj[counter].linkedObject = LinkedObj.Product;
-                            counter++;
+                                returnObj.Add(new NavigationPoint());
+                                returnObj[counter].idToOpen = r.GetInt32(0);
+                                if (!r.IsDBNull(1)) returnObj[counter].header = r.GetString(1);
+                                returnObj[counter].imgPath = r.GetString(2);
+                                returnObj[counter].imgVersion = r.GetInt32(3);
+                                returnObj[counter].linkedObject = LinkedObj.Product;
+                                counter++;
+                            }
+                            r.Close();
                         }
-                        r.Close();
                     }
                 }
+                rLinking.Close();
             }
-            rLinking.Close();
-        }
             // Only child folders flagged has3D_modell are listed. The flag is compared with '1' in
             // the same way as the activation flags.
             SQLiteCommand commandNavigation = new SQLiteCommand("Select navigation_ID, header_" + returnLanguage + ", image_path, image_version FROM navigation_info WHERE navparent_ID = @NavigationID AND has3D_modell = '1' ORDER BY folderOrder", con);
@@ -998,15 +1008,21 @@ public class ProductNavigationShopAcess {
                     //NavigationPoints without image aren't shown in the app!
                     if (r.IsDBNull(2) || r.GetString(2) == string.Empty) continue;
 
-                returnObj.Add(new NavigationPoint());
-                returnObj[counter].idToOpen = r.GetInt32(0);
-                if (!r.IsDBNull(1)) returnObj[counter].header = r.GetString(1);
-                returnObj[counter].imgPath = r.GetString(2);
-                returnObj[counter].imgVersion = r.GetInt32(3);
-                returnObj[counter].linkedObject = LinkedObj.Navigation;
-                counter++;
+                    returnObj.Add(new NavigationPoint());
+                    returnObj[counter].idToOpen = r.GetInt32(0);
+                    if (!r.IsDBNull(1)) returnObj[counter].header = r.GetString(1);
+                    returnObj[counter].imgPath = r.GetString(2);
+                    returnObj[counter].imgVersion = r.GetInt32(3);
+                    returnObj[counter].linkedObject = LinkedObj.Navigation;
+                    counter++;
+                }
+                r.Close();
             }
-            r.Close();
+        }
+        catch (System.Exception e)
+        {
+            Debug.Log(e);
+            DatabaseManager.DataBaseFatalError(con);
         }
 
         con.Close();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -133,9 +134,9 @@ public class CatalogueTests
 	}
 
 	// A content database filled through ProductNavigationShopAcess itself.
-	static ProductNavigationShopAcess Content()
+	static ProductNavigationShopAcess Content(string path = null)
 	{
-		ProductNavigationShopAcess db = new ProductNavigationShopAcess(Path.Combine(Harness.TempFolder(), "content.db"));
+		ProductNavigationShopAcess db = new ProductNavigationShopAcess(path ?? Path.Combine(Harness.TempFolder(), "content.db"));
 		db.SaveNavigationInformation(new[] {
 			new NavigationMenuObject { navigation_ID = 1, navparent_ID = 0, folderOrder = 2, menu_item = "Catalogue", image_path = "nav/a", header_de = "Katalog", header_en = "Catalogue" },
 			new NavigationMenuObject { navigation_ID = 2, navparent_ID = 0, folderOrder = 1, menu_item = "Catalogue", image_path = "nav/b", header_de = "Neu", header_en = "New" },
@@ -186,6 +187,26 @@ public class CatalogueTests
 		db.SaveProductInformation(new ProductObject { ID_intern = 105, product_header_de = "606", product_price = "1890.00" });
 		ProductObject product = db.ReadProductInformation(105);
 		Assert.Equal("606 1890.00", product.product_header_de + " " + product.product_price);
+	}
+
+	// A row a reader cannot read opens the error page and the reader still closes its connection, so the next
+	// read works: a price such as 1890.00 in a database of an earlier version (the bundled one, whose product
+	// texts keep numbers as numbers), and a folder without an image version.
+	[Fact]
+	public void AReaderThatCannotReadARowClosesItsConnection()
+	{
+		string path = Path.Combine(Harness.TempFolder(), "content.db");
+		File.Copy(Path.Combine(Harness.Output, "StreamingAssets", "VizmyroomLocal.db"), path);
+		ProductNavigationShopAcess db = Content(path);
+		db.SaveProductInformation(new ProductObject { ID_intern = 105, product_price = "1890.00" });
+		using (SQLiteConnection con = new SQLiteConnection("Data Source=" + path))
+		{
+			con.Open();
+			new SQLiteCommand("UPDATE navigation_info SET has3D_modell = 1, image_version = NULL WHERE navigation_ID = 11", con).ExecuteNonQuery();
+		}
+		db.ReadProductInformation(105);
+		db.ReadObjectsUnderParentWith3dModell("de", 1);
+		Assert.Equal("Neu,Katalog", string.Join(",", db.ReadTopNavigationPoints("de", "Catalogue").Select(p => p.header)));
 	}
 
 	// A thumbnail bundle: stored version text (with a local copy unless it is a NOTEXIST mark), asked version,
@@ -239,4 +260,5 @@ public class CatalogueTests
 		Engine.RunSeconds(1);
 		Assert.Equal(new[] { "101 Arve", "102 Luna", "105 failed" }, events);
 	}
+
 }
