@@ -427,6 +427,7 @@ public class ProductNavigationShopAcess {
         // leaves exactly one entry.
         command = new SQLiteCommand("DELETE FROM navigation_info;", con);
         command.ExecuteNonQuery();
+        string endTransaction = "END TRANSACTION";
         try
         {
             command = new SQLiteCommand("INSERT OR REPLACE INTO navigation_info (\tnavigation_ID," +
@@ -466,10 +467,11 @@ public class ProductNavigationShopAcess {
         {
             Debug.Log(e);
             DatabaseManager.DataBaseFatalError(con);
+            endTransaction = "ROLLBACK TRANSACTION";
         }
-        // This commit runs after the catch as well. After a failed insert, the earlier DELETE and
-        // any rows inserted before the failure are kept.
-        SQLiteCommand EndTransaction = new SQLiteCommand("END TRANSACTION", con);
+        // After a failed insert the transaction is rolled back, so the DELETE is undone as well and
+        // the entries of before stay.
+        SQLiteCommand EndTransaction = new SQLiteCommand(endTransaction, con);
         EndTransaction.ExecuteNonQuery();
 
         con.Close();
