@@ -162,8 +162,8 @@ public class DownloadManager : MonoBehaviour {
 	
 	/// <summary>
 	/// The loop walks backwards and inserts at the front, so the queue ends up in the caller's
-	/// order. A name already in LoadedImages fires OnImageLoaded and returns at once, so later
-	/// names in the array are never queued.
+	/// order. A name already in LoadedImages fires OnImageLoaded at once and is not queued; the
+	/// other names still are.
 	/// </summary>
 	public static void LoadImage(string relativeImgPath, string[] multipleImageNames, int version) {
 		
@@ -177,7 +177,7 @@ public class DownloadManager : MonoBehaviour {
 					OnImageLoaded(val);
 				
 				}
-				return;		
+				continue;		
 			}
 						
 			// The cache key is path + "/" + name, for example "menu/icons" and "a.png" give
@@ -185,7 +185,7 @@ public class DownloadManager : MonoBehaviour {
 			imageDownloadList.Insert(0,new ImageDownloadValues(relativeImgPath, multipleImageNames[i], version));
 		}
 		
-		if(imageLoader.isLoading)
+		if(imageLoader.isLoading || imageDownloadList.Count == 0)
 			return;
 		
 		

@@ -261,4 +261,17 @@ public class CatalogueTests
 		Assert.Equal(new[] { "101 Arve", "102 Luna", "105 failed" }, events);
 	}
 
+	// An image already loaded is reported at once, and the other names are still downloaded, in the caller's order.
+	[Fact]
+	public void ImagesAlreadyLoadedAreReportedAndTheOthersDownloaded()
+	{
+		Harness.Start();
+		List<string> events = new List<string>();
+		DownloadManager.OnImageLoaded += v => events.Add(v.imageName);
+		DownloadManager.LoadImage("shops/lugano", "2_pic_t_Android.unity3d", 1);
+		Engine.RunSeconds(1);
+		DownloadManager.LoadImage("shops/lugano", new[] { "1_pic_t_Android.unity3d", "2_pic_t_Android.unity3d", "3_pic_m_Android.unity3d" }, 1);
+		Engine.RunSeconds(1);
+		Assert.Equal(new[] { "2_pic_t_Android.unity3d", "2_pic_t_Android.unity3d", "1_pic_t_Android.unity3d", "3_pic_m_Android.unity3d" }, events);
+	}
 }
