@@ -41,7 +41,7 @@ public static class CloudManager {
 	/// </summary>
 	static CloudManager(){
 		GameObject Represenative = new GameObject ("CloudManagerRepresenter");
-		callerScript = Represenative.AddComponent<MonoBehaviour>();
+		callerScript = Represenative.AddComponent<CloudManagerRepresenter>();
 		GameObject.DontDestroyOnLoad (Represenative);
 	}
 

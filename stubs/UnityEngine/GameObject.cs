@@ -55,6 +55,8 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType)
 		{
+			// as Unity: the bare MonoBehaviour is no script of its own, so it is refused
+			if (componentType == typeof(MonoBehaviour)) { Debug.LogError("AddComponent with MonoBehaviour is not allowed. Create a class that derives from MonoBehaviour and add it instead."); return null; }
 			var c = NewComponent(componentType);
 			if (c is MonoBehaviour m && InScene && activeInHierarchy) Engine.Wake(m);
 			return c;

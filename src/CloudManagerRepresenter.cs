@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The component CloudManager runs its coroutines on; Unity adds no bare MonoBehaviour.
+/// </summary>
+public class CloudManagerRepresenter : MonoBehaviour {
+}
