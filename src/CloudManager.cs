@@ -83,14 +83,16 @@ public static class CloudManager {
 				File.ReadAllBytes (FileManager.savePath + sceneInfo.Albumid.ToString () + "/Scene" 
 						+ sceneInfo.Sceneid.ToString () + "/SceneImage.jpg"),
 				"SceneImage.jpg", "image/jpeg");
-		// add a signature of the json as header
-		form.headers.Add ("signature",MD5Hasher.GetSignature(sharedSceneInfo));
+		// add a signature of the json as header; form.headers gives a new table each time, so this one
+		// is sent with the form's data
+		Hashtable headers = form.headers;
+		headers.Add ("signature",MD5Hasher.GetSignature(sharedSceneInfo));
 
 		// now we can start the upload
 		if (OnUploadStatusChanged != null) {
 			OnUploadStatusChanged (UploadStatus.Uploading);
 		}
-		WWW uploadWWW = new WWW (uploadAdress, form);
+		WWW uploadWWW = new WWW (uploadAdress, form.data, headers);
 		yield return uploadWWW;
 		if (uploadWWW.error != null) {
 			if (OnUploadStatusChanged != null) {

@@ -14,7 +14,25 @@ namespace UnityEngine
 	{
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		internal readonly List<Tuple<string, byte[], string, string>> files = new List<Tuple<string, byte[], string, string>>();
-		public Hashtable headers { get; } = new Hashtable();
+		readonly string boundary = Guid.NewGuid().ToString("N");
+		/// <summary>As Unity's: a new table on each get, holding the Content-Type of data; what is added to it is sent only with that table.</summary>
+		public Hashtable headers { get { return new Hashtable { { "Content-Type", "multipart/form-data; boundary=\"" + boundary + "\"" } }; } }
+		/// <summary>The form as a multipart/form-data body.</summary>
+		public byte[] data
+		{
+			get
+			{
+				MultipartFormDataContent body = new MultipartFormDataContent(boundary);
+				foreach (KeyValuePair<string, string> f in fields) body.Add(new StringContent(f.Value ?? "", Encoding.UTF8), f.Key);
+				foreach (Tuple<string, byte[], string, string> f in files)
+				{
+					ByteArrayContent c = new ByteArrayContent(f.Item2);
+					c.Headers.ContentType = MediaTypeHeaderValue.Parse(f.Item4);
+					body.Add(c, f.Item1, f.Item3);
+				}
+				return body.ReadAsByteArrayAsync().Result;
+			}
+		}
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
 		{
@@ -31,15 +49,17 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 
-		public WWW(string url) : this(url, (WWWForm)null) { }
-		public WWW(string url, WWWForm form)
+		public WWW(string url) : this(url, null, null) { }
+		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+		/// <summary>A POST of postData with these headers (the Content-Type among them); a GET when postData is null.</summary>
+		public WWW(string url, byte[] postData, Hashtable headers)
 		{
 			this.url = url;
 			startFrame = Time.frameCount;
-			task = Task.Run(() => Fetch(url, form));
+			task = Task.Run(() => Fetch(url, postData, headers));
 		}
 
-		async Task<byte[]> Fetch(string url, WWWForm form)
+		async Task<byte[]> Fetch(string url, byte[] postData, Hashtable headers)
 		{
 			try
 			{
@@ -49,20 +69,13 @@ namespace UnityEngine
 					if (!File.Exists(path)) { failure = "Couldn't open file " + path; return new byte[0]; }
 					return File.ReadAllBytes(path);
 				}
-				HttpRequestMessage req = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);
-				if (form != null)
+				HttpRequestMessage req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+				if (postData != null)
 				{
-					MultipartFormDataContent body = new MultipartFormDataContent();
-					foreach (KeyValuePair<string, string> f in form.fields) body.Add(new StringContent(f.Value ?? "", Encoding.UTF8), f.Key);
-					foreach (Tuple<string, byte[], string, string> f in form.files)
-					{
-						ByteArrayContent c = new ByteArrayContent(f.Item2);
-						c.Headers.ContentType = MediaTypeHeaderValue.Parse(f.Item4);
-						body.Add(c, f.Item1, f.Item3);
-					}
-					foreach (DictionaryEntry h in form.headers)
-						if (!string.Equals((string)h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) req.Headers.TryAddWithoutValidation((string)h.Key, Convert.ToString(h.Value));
-					req.Content = body;
+					req.Content = new ByteArrayContent(postData);
+					foreach (DictionaryEntry h in headers ?? new Hashtable())
+						if (string.Equals((string)h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) req.Content.Headers.TryAddWithoutValidation("Content-Type", Convert.ToString(h.Value));
+						else req.Headers.TryAddWithoutValidation((string)h.Key, Convert.ToString(h.Value));
 				}
 				using (HttpResponseMessage res = await http.SendAsync(req))
 				{
