@@ -23,6 +23,7 @@ public class WebUpdateManager : MonoBehaviour {
     public bool useInTestmode;
     public static bool inTestMode;
     private bool timeoutOrDone;
+    private bool levelLoading;
 
     public void StartWebUpdate() {
         productsUpdated = false;
@@ -76,6 +77,10 @@ public class WebUpdateManager : MonoBehaviour {
     }
 
     IEnumerator LoadLevel() {
+        // Started by the timeout and by every request finishing after it, or by the last request and a
+        // timeout firing while the menu loads: the menu is loaded once.
+        if(levelLoading) yield break;
+        levelLoading = true;
         AsyncOperation async = Application.LoadLevelAsync("MainMenu_Phone");
         yield return async;
         Destroy(this);
