@@ -106,6 +106,8 @@ public class DesignerObject {
 		// The handler removes itself once all requested images have reported.
 		if(loadedImageCounter >= requestedImagePaths.Length){
 			DownloadManager.OnImageBundleLoaded -= ImageLoaded;
+			// with none loaded the array empties, so the getter gives the error image
+			_designerImage = _imagelist.ToArray();
 		}
 	}
 	

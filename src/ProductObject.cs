@@ -182,6 +182,8 @@ public class ProductObject {
 		// Unsubscribes once every requested path has reported, whether it succeeded or failed.
 		if(loadedImageCounter >= requestedImagePaths.Length){
 			DownloadManager.OnImageBundleLoaded -= ImageLoaded;
+			// with none loaded the array empties, so the getter gives the error image
+			_productImage = _imagelist.ToArray();
 		}
 	}
 	

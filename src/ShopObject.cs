@@ -214,6 +214,8 @@ public class ShopObject {
 		
 		if(loadedImageCounter >= requestedImagePaths.Length){
 			DownloadManager.OnImageBundleLoaded -= ImageLoaded;
+			// with none loaded the array empties, so the getter gives the error image
+			_shopImage = _imagelist.ToArray();
 		}
 	}
 	
