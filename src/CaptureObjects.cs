@@ -36,6 +36,7 @@ public class CaptureObjects : MonoBehaviour
     }
 
     IEnumerator WriteToTheDB() {
+        cmd.Dispose();
         cmd = CreateTableInsertCommand(con);
         // Every run adds another 'MyScene' row with a null SceneScale, because the id is
         // auto-assigned.
@@ -46,6 +47,7 @@ public class CaptureObjects : MonoBehaviour
     }
 
     IEnumerator ReadFromDB() {
+        cmd.Dispose();
         cmd = con.CreateCommand();
         cmd.CommandText = "SELECT * FROM SavedScenes WHERE SceneName = 'MyScene'";
 
@@ -60,6 +62,7 @@ public class CaptureObjects : MonoBehaviour
     }
 
     IEnumerator DeleteFromDB() {
+        cmd.Dispose();
         cmd = DeleteCommand(con);
         cmd.ExecuteNonQuery();
 
@@ -86,9 +89,10 @@ public class CaptureObjects : MonoBehaviour
     }
 
     /// <summary>
-    /// cmd holds only the last command created. Earlier ones are not disposed here.
+    /// cmd holds only the last command created; each step disposes the one before. Runs when the
+    /// object goes, with its scene or at quit.
     /// </summary>
-    void OnApplicationQuit() {
+    void OnDestroy() {
         if (con != null) {
             con.Close();
             con.Dispose();
