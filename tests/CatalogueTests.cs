@@ -196,7 +196,7 @@ public class CatalogueTests
 	public void AReaderThatCannotReadARowClosesItsConnection()
 	{
 		string path = Path.Combine(Harness.TempFolder(), "content.db");
-		File.Copy(Path.Combine(Harness.Output, "StreamingAssets", "VizmyroomLocal.db"), path);
+		File.Copy(Harness.ContentDatabase(Path.Combine(Harness.Output, "StreamingAssets")), path);
 		ProductNavigationShopAcess db = Content(path);
 		db.SaveProductInformation(new ProductObject { ID_intern = 105, product_price = "1890.00" });
 		using (SQLiteConnection con = new SQLiteConnection("Data Source=" + path))
