@@ -45,6 +45,11 @@ public class AcessoireDraggerPC : ObjectDraggerPC
 			Ray camRay = camera.ScreenPointToRay (new Vector3 (playerLookInput.x, playerLookInput.y, 0));
 			// The cursor ray is intersected at the grab height so the rotation follows the cursor
 			// at that level.
+			// A ray level with that plane or pointing away from it never meets it: the piece keeps
+			// its turn until the cursor comes back.
+			if (camRay.direction.y * (draghelperPos.y - camRay.origin.y) <= 0) {
+				return;
+			}
 			float travelledLength = (draghelperPos.y - camRay.origin.y) / camRay.direction.y;
 			draghelperPos = camRay.GetPoint (travelledLength);
 			Vector3 currentDragDirection = new Vector3 (target.position.x, 0, target.position.z);

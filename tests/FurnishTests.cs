@@ -174,6 +174,13 @@ public class FurnishTests
 		Engine.Drag(b.x, b.y, to.x, to.y, 10, 1);
 		Harness.Run("wait 1");
 		Assert.Equal(0, Quaternion.Angle(Quaternion.Euler(0, 90, 0), sofa.rotation), 1);
+		// taken on up past the horizon, where the cursor's ray never comes down to the grab height, the grab point stays turned into the room
+		Quaternion turned = sofa.rotation;
+		ObjectDraggerManagerMobile.PieceAt(new Vector2(to.x, Engine.screenHeight - to.y), Camera.main, out hit);
+		Vector3 grab = hit.point - new Vector3(sofa.position.x, hit.point.y, sofa.position.z);
+		Engine.Drag(to.x, to.y, to.x, 5, 10, 1);
+		Harness.Run("wait 1");
+		Assert.InRange(Quaternion.Angle(Quaternion.identity, Quaternion.FromToRotation(Vector3.forward, sofa.rotation * Quaternion.Inverse(turned) * grab)), 0, 30);
 	}
 
 	// A module held 0.5 from where its right snap point meets the other's left one is pulled there and joins it
