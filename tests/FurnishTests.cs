@@ -207,6 +207,29 @@ public class FurnishTests
 		Assert.Equal(0, (b.transform.position - (grouped ? snap : snap + near * off)).magnitude, 0.1f);
 	}
 
+	// Where two grouped modules meet their snap points are taken: a third module held 1 in front of that joint, where a
+	// free snap point would still pull it in, stays under the finger, alone.
+	[Fact]
+	public void TheJointOfAGroupTakesNoThirdModule()
+	{
+		Room();
+		Add("Wohnen", "Sofa-Modul Arve");
+		Add("Wohnen", "Sofa-Modul Arve");
+		GameObject a = InstantiateManager.objectList[1], b = InstantiateManager.objectList[3];
+		Vector3 right = a.transform.rotation * Vector3.right, near = a.transform.rotation * Vector3.forward;
+		Vector3 low = new Vector3(0, 0.3f, 0), start = a.transform.position;
+		// one module goes 1.5 back, the other joins it on its left
+		Drag(start - low, start - low - near * 1.5f);
+		if (a.transform.position == start) { GameObject c = a; a = b; b = c; }
+		Drag(start - low, a.transform.position - right * 2 + near * 0.5f - low);
+		Assert.NotNull(b.transform.parent);
+		Add("Wohnen", "Sofa-Modul Arve");
+		Transform third = InstantiateManager.objectList[5].transform;
+		Drag(start - low, start - low - near * 0.5f);
+		Assert.Null(third.parent);
+		Assert.Equal(0, (third.position - start + near * 0.5f).magnitude, 0.1f);
+	}
+
 	[Fact]
 	public void TheTooltipShowsThePieceAndActsOnIt()
 	{
