@@ -297,10 +297,10 @@ public class InstantiateManager : GUIPage
 				}
 			}		
 
-			// Viewport y is in 0..1 while the clamp bounds are pixel values, and the lower bound
-			// is larger than the upper.
-			float vectorFrontY = mainCamera.WorldToViewportPoint(vectorFront).y;
-			vectorFrontY = Mathf.Clamp(vectorFrontY, Screen.height / 3, Screen.height / 8);
+			// The new piece stands at the front object's height on screen, kept between an eighth
+			// and a third of the screen height from the bottom.
+			float vectorFrontY = mainCamera.WorldToScreenPoint(vectorFront).y;
+			vectorFrontY = Mathf.Clamp(vectorFrontY, Screen.height / 8, Screen.height / 3);
 			Ray ray = mainCamera.ScreenPointToRay(new Vector2(Screen.width / 2, vectorFrontY));
 			return ray.GetPoint((ray.origin.y / -ray.direction.y));
 		}

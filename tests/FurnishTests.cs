@@ -136,6 +136,18 @@ public class FurnishTests
 	}
 
 	[Fact]
+	public void ANewPieceStandsAsNearAsTheFrontOne()
+	{
+		Room();
+		Add("Wohnen", "Sofa-Modul Arve");
+		Transform sofa = Piece("101_0").transform;
+		Drag(sofa.position, sofa.position + sofa.rotation * Vector3.forward * 1.5f);
+		// the card's copy stands on the floor where the module, now the front piece, is on screen
+		Harness.Run("tap [dublicateIcon]");
+		Assert.Equal(Gui(sofa.position).y, Gui(InstantiateManager.objectList[2].transform.position).y, 1f);
+	}
+
+	[Fact]
 	public void ADragMovesAPieceOnTheFloorAndTwoFingersTurnIt()
 	{
 		Room();
