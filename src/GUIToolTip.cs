@@ -67,9 +67,6 @@ public class GUIToolTip : GUIPage
 	
 	void Start()
 	{
-		ObjectDraggerManagerMobile.OnObjectHighlight+=UpdateToolTip;
-		ObjectDraggerManagerMobile.OnNewDraggerObject+=SetLastActiveObject;
-		
 		markerMeshHandler=new VisualMarker();
 		
 		highlightBool=false;
