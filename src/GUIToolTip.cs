@@ -82,9 +82,9 @@ public class GUIToolTip : GUIPage
 			{
 				marker.transform.position=highlightTarget.position;
 				marker.transform.transform.rotation=highlightTarget.rotation;
-				// Offset upward by the marker height scaled by the target's x scale so the card
-				// sits above the object; RecalculateScale uses the y scale for the same offset.
-				Vector3 tooltipPosition=Camera.main.WorldToScreenPoint(marker.transform.position+Vector3.up*objectheight*highlightTarget.lossyScale.x);
+				// Offset upward by the marker height scaled by the target's y scale so the card
+				// sits above the object, as in RecalculateScale.
+				Vector3 tooltipPosition=Camera.main.WorldToScreenPoint(marker.transform.position+Vector3.up*objectheight*highlightTarget.lossyScale.y);
 				
 				// WorldToScreenPoint has y growing upward while GUI y grows downward, so y is
 				// flipped.
