@@ -257,7 +257,9 @@ public class GUIToolTip : GUIPage
 			{
 				//open shop page
 				EtceteraAndroid.showWebView("Shop",productInformation.translatedURL);
-				Application.OpenURL(productInformation.translatedURL);
+				// The web view is Android's; other players open the browser.
+				if(Application.platform!=RuntimePlatform.Android)
+					Application.OpenURL(productInformation.translatedURL);
 			}
 			
 			//draw the laschen for iPhone

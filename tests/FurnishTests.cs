@@ -259,7 +259,6 @@ public class FurnishTests
 		Assert.Equal(101, ActiveObjects.product);
 		Harness.Run("key Escape", "tap [shopIcon]");
 		Assert.Equal(new[] { "Shop", "https://example.org/shop/de/ar-01" }, EtceteraAndroid.webView);
-		Assert.Contains("https://example.org/shop/de/ar-01", Engine.openedURLs);
 		// the copy is highlighted, so the trash takes the copy
 		Harness.Run("key Escape");
 		Assert.DoesNotContain("Error", Harness.Run("tap [dublicateIcon]"));
