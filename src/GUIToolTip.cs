@@ -436,8 +436,8 @@ public class GUIToolTip : GUIPage
 	{
 		if(isHighlighted)
 		{	
-			// Added on every highlight call, including repeats for the same target, while
-			// DeactivateHightlightSettings removes it once.
+			// Added once however often the highlight comes; DeactivateHightlightSettings removes it.
+			ObjectDraggerManagerMobile.OnScaleSizeChanged-=RecalculateScale;
 			ObjectDraggerManagerMobile.OnScaleSizeChanged+=RecalculateScale;
 			
 			if(highlightTarget==targetObject)
