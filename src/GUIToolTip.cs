@@ -445,15 +445,15 @@ public class GUIToolTip : GUIPage
 				return;
 			}
 			
-			highlightTarget=targetObject;
-			deleteObject=false;
-			
 			// Product id is read from the object name before the first underscore; names without
-			// one keep the previous product shown.
-			if(!highlightTarget.name.Contains("_"))
+			// one keep the previous product and target shown.
+			if(!targetObject.name.Contains("_"))
 			{
 				return;
 			}
+			
+			highlightTarget=targetObject;
+			deleteObject=false;
 			
 			string productID=highlightTarget.name.Substring(0,highlightTarget.name.IndexOf('_'));
 			// int.Parse throws if the part before the underscore is not a number.
