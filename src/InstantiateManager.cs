@@ -122,9 +122,11 @@ public class InstantiateManager : GUIPage
 
 	/// <summary>
 	/// Instances are matched to loaded assets by ProductId, so two instances with the same product
-	/// need two load callbacks; the DownloadManager handler stays subscribed.
+	/// need two load callbacks; the DownloadManager handler stays subscribed, once however often
+	/// a scene is loaded.
 	/// </summary>
 	public static void InstantiateProducts(InteractiveObjectInstance[] instances){
+		DownloadManager.OnAssetLoaded -= AssetLoaded;
 		DownloadManager.OnAssetLoaded += AssetLoaded;
 		instancesToLoad = instances;
 
