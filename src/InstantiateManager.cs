@@ -160,7 +160,7 @@ public class InstantiateManager : GUIPage
 			    }
 			    for(int j = accessoireList.Count - 1; j > -1; j--){
 					// subId indexes the tagged pieces in hierarchy order; if no index matches,
-					// nothing is added and the last object in objectList is used below.
+					// nothing is added.
 					if(j == instancesToLoad[i].subId){
 						objectList.Add((GameObject)UnityEngine.Object.Instantiate(accessoireList[j], instancesToLoad[i].position, instancesToLoad[i].rotation));		
 						// Name is "productId_subId", the same form AssetLoaded(bool) writes and
@@ -168,12 +168,12 @@ public class InstantiateManager : GUIPage
 						objectList[objectList.Count - 1].name = instancesToLoad[i].ProductId.ToString() + "_" + instancesToLoad[i].subId.ToString();
 						objectList[objectList.Count -1].transform.localScale = staticScaleObject.transform.localScale;
 						objectList[objectList.Count -1].SendMessage("SetMaterial", instancesToLoad[i].MaterialId, SendMessageOptions.DontRequireReceiver);
+						GUIToolTip.SetLastActiveObject(objectList[objectList.Count - 1].transform);
 						break;
 					}
 			    }
 				
 				
-				GUIToolTip.SetLastActiveObject(objectList[objectList.Count - 1].transform);
 				// The full model was only a source for cloning its pieces, so it is removed once
 				// they are copied.
 				Destroy(currentInstance);
