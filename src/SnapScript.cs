@@ -41,9 +41,10 @@ public class SnapScript : MonoBehaviour {
 		}
 		CheckforUsedSnapPoints(localLeftSnapPoints, localRightSnapPoints);
 		if(localLeftSnapPoints.Count < 1 && localRightSnapPoints.Count < 1){
-			// An object with no snap points removes this component. HasSnapPoints is set false
-			// first, so OnDestroy does not delete points that were never registered.
-			HasSnapPoints = false; DestroyImmediate(this);
+			// An object with no snap points removes this component and registers nothing.
+			// HasSnapPoints is set false first, so OnDestroy does not delete points that were
+			// never registered.
+			HasSnapPoints = false; DestroyImmediate(this); return;
 		}
 		MyLeftSnapPoints = localLeftSnapPoints.ToArray();
 		MyRightSnapPoints = localRightSnapPoints.ToArray();
