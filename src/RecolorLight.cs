@@ -21,6 +21,10 @@ public class RecolorLight : MonoBehaviour {
 		Debug.Log("Image Brightness: " + PhotoManager.imageBrightness);
 	}
 
+	void OnDestroy() {
+		PhotoManager.OnImageLoaded -= ImageLoaded;
+	}
+
 	/// <summary>
 	/// Averages the photo colour with 1.7 in every channel, e.g. black gives about 0.57 and white
 	/// 0.9, so the tint stays light.
