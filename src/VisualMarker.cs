@@ -60,7 +60,7 @@ public class VisualMarker {
 		SkinnedMeshRenderer[] renderList = target.GetComponentsInChildren<SkinnedMeshRenderer>();
 		for (int i = filterList.Length-1; i > -1; i--) {
 			if(IsControlledByTargetTransform(target, filterList[i].transform)){
-				meshList.Add(filterList[i].mesh);
+				meshList.Add(filterList[i].sharedMesh);
 			}
 		} for (int i = renderList.Length-1; i > -1; i--) {
 			if(IsControlledByTargetTransform(target, renderList[i].transform)){
