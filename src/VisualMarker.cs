@@ -126,6 +126,7 @@ public class VisualMarker {
 		} else {
 			locMeshFilter = marker.GetComponent<MeshFilter>();
 			locMeshRenderer = marker.GetComponent<MeshRenderer>();
+			Object.Destroy(locMeshFilter.sharedMesh);
 		}
 		locMeshFilter.mesh = CreateMarkerMesh(locMarkerSize);
 		if (OnMarkerCreationFinished != null) {
@@ -143,6 +144,8 @@ public class VisualMarker {
 			markersize=50f;
 		}
 		MeshFilter locMeshFilter= m.GetComponent<MeshFilter>();
+		// The ring mesh of before is the marker's own; it is destroyed, not left behind.
+		Object.Destroy(locMeshFilter.sharedMesh);
 		locMeshFilter.mesh = CreateMarkerMesh(markersize);
 	}
 
