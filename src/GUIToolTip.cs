@@ -573,8 +573,9 @@ public class GUIToolTip : GUIPage
 		highlightBool=false;
 		moveStyle=GUIMovementStyle.Undeclared;
 		colorList=new Color[0];
-		// Assumes the marker has been created; deactivating before SetMarkerValues ran throws.
-		marker.active=false;
+		// No marker is made for a piece without a ring mesh (VisualMarker gives it size 0).
+		if(marker!=null)
+			marker.active=false;
 		lascheActive=false;
 		isGroupped=false;
 		if(deleteObject)

@@ -269,6 +269,21 @@ public class FurnishTests
 	}
 
 	[Fact]
+	public void TheTrashTakesAPieceWithoutAGroundMarker()
+	{
+		HostSettings s = null;
+		Start(x => s = x);
+		SaveSofaInRoomSix(s);
+		Harness.Run("tap Visualisieren", "tap 06.10.2013", "tap 06.10.2013", "tap Bearbeiten");
+		// the marker rings furniture and accessories only: a fixed accessory, the first piece shown on the card, has none
+		GameObject piece = Assert.Single(InstantiateManager.objectList);
+		piece.tag = ObjectDraggerInfo.fixedAccessoireTag;
+		Harness.Run("tap Infos zeigen", "tap [trashIcon]");
+		Assert.Empty(InstantiateManager.objectList);
+		Assert.False(piece);
+	}
+
+	[Fact]
 	public void ThePinchScalesTheRoomOnlyWhileTheScaleIsShown()
 	{
 		Room();
