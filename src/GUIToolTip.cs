@@ -67,6 +67,12 @@ public class GUIToolTip : GUIPage
 	
 	void Start()
 	{
+		// OnEnable has subscribed already; each handler is taken off first so it runs once.
+		ObjectDraggerManagerMobile.OnObjectHighlight-=UpdateToolTip;
+		ObjectDraggerManagerMobile.OnObjectHighlight+=UpdateToolTip;
+		ObjectDraggerManagerMobile.OnNewDraggerObject-=SetLastActiveObject;
+		ObjectDraggerManagerMobile.OnNewDraggerObject+=SetLastActiveObject;
+		
 		markerMeshHandler=new VisualMarker();
 		
 		highlightBool=false;

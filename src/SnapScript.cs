@@ -153,12 +153,12 @@ public class SnapScript : MonoBehaviour {
 	}
 
 	void CheckforUsedSnapPoints(List<GameObject> localLeftSnapPoints, List<GameObject> localRightSnapPoints){
-		// A left and a right point within each other's SnapRange/2 (the sphere OnDrawGizmos draws)
-		// are joined; a module's own two points lie further apart.
+		// A left and a right point within SnapRange of each other are joined; each pair is taken
+		// once.
 		for (int i = localLeftSnapPoints.Count-1; i > -1; i--) {
 			for (int j = localRightSnapPoints.Count-1; j > -1; j--) {
 				if((localLeftSnapPoints[i].transform.position-localRightSnapPoints[j].transform.position).sqrMagnitude
-				   <(SnapRange/2*transform.localScale.x)*(SnapRange/2*transform.localScale.x)){
+				   <(SnapRange*transform.localScale.x)*(SnapRange*transform.localScale.x)){
 					localLeftSnapPoints.RemoveAt(i);
 					localRightSnapPoints.RemoveAt(j);
 					break;
