@@ -195,6 +195,21 @@ public class FurnishTests
 		Assert.InRange(Quaternion.Angle(Quaternion.identity, Quaternion.FromToRotation(Vector3.forward, sofa.rotation * Quaternion.Inverse(turned) * grab)), 0, 30);
 	}
 
+	/// <summary>A room with two sofa modules, where the second stands on the first, one of them then dragged by `by` along the
+	/// modules' near direction: the moved one, the one left standing, the modules' right and near directions, the height
+	/// below their centre where they are taken, and where both stood.</summary>
+	static (GameObject moved, GameObject stayed, Vector3 right, Vector3 near, Vector3 low, Vector3 start) TwoModules(float by)
+	{
+		Room();
+		Add("Wohnen", "Sofa-Modul Arve");
+		Add("Wohnen", "Sofa-Modul Arve");
+		GameObject a = InstantiateManager.objectList[1], b = InstantiateManager.objectList[3];
+		Vector3 right = a.transform.rotation * Vector3.right, near = a.transform.rotation * Vector3.forward;
+		Vector3 low = new Vector3(0, 0.3f, 0), start = a.transform.position;
+		Drag(start - low, start - low + near * by);
+		return a.transform.position == start ? (b, a, right, near, low, start) : (a, b, right, near, low, start);
+	}
+
 	// A module held 0.5 from where its right snap point meets the other's left one is pulled there and joins it
 	// in a group; held 1.5 from there, within SnapRange but with no pull left, it stays under the finger, alone.
 	[Theory]
@@ -202,15 +217,8 @@ public class FurnishTests
 	[InlineData(1.5f, false)]
 	public void SofaModulesSnapAndGroupOnlyNearTheirSnapPoints(float off, bool grouped)
 	{
-		Room();
-		Add("Wohnen", "Sofa-Modul Arve");
-		Add("Wohnen", "Sofa-Modul Arve");
-		// the second sofa stands where the first does: one module is taken 1.5 nearer first, square to the snap points' line
-		GameObject a = InstantiateManager.objectList[1], b = InstantiateManager.objectList[3];
-		Vector3 right = a.transform.rotation * Vector3.right, near = a.transform.rotation * Vector3.forward;
-		Vector3 low = new Vector3(0, 0.3f, 0), start = a.transform.position;
-		Drag(start - low, start - low + near * 1.5f);
-		if (a.transform.position != start) { GameObject c = a; a = b; b = c; }
+		// one module is taken 1.5 nearer first, square to the snap points' line
+		var (b, a, right, near, low, _) = TwoModules(1.5f);
 		Vector3 snap = a.transform.position - right * 2;
 		Drag(b.transform.position - low, snap + near * off - low);
 		Assert.Equal(grouped, b.transform.parent != null);
@@ -224,15 +232,8 @@ public class FurnishTests
 	[Fact]
 	public void TheJointOfAGroupTakesNoThirdModule()
 	{
-		Room();
-		Add("Wohnen", "Sofa-Modul Arve");
-		Add("Wohnen", "Sofa-Modul Arve");
-		GameObject a = InstantiateManager.objectList[1], b = InstantiateManager.objectList[3];
-		Vector3 right = a.transform.rotation * Vector3.right, near = a.transform.rotation * Vector3.forward;
-		Vector3 low = new Vector3(0, 0.3f, 0), start = a.transform.position;
 		// one module goes 1.5 back, the other joins it on its left
-		Drag(start - low, start - low - near * 1.5f);
-		if (a.transform.position == start) { GameObject c = a; a = b; b = c; }
+		var (a, b, right, near, low, start) = TwoModules(-1.5f);
 		Drag(start - low, a.transform.position - right * 2 + near * 0.5f - low);
 		Assert.NotNull(b.transform.parent);
 		Add("Wohnen", "Sofa-Modul Arve");
