@@ -16,7 +16,7 @@ public class CameraControle : GUIPage {
 	private void Start() {
 		SetUpPage (false);
 		SetupPageHandlerButtons(false, true, false);
-		az.NewScene(GUIPageToOpen.CameraScene, gameObject, (Camera[])FindObjectsOfType(typeof(Camera)));
+		guiHandler.NewScene(GUIPageToOpen.CameraScene, gameObject, (Camera[])FindObjectsOfType(typeof(Camera)));
 
 		_imgPath = SaveManager.GetPhotoFolder() + "/AlbumBackground.jpg";
 		
@@ -79,7 +79,7 @@ public class CameraControle : GUIPage {
 		// starts.
 		yield return new WaitForEndOfFrame();
 		
-		az.NewPage(GUIPageToOpen.loadingContent);
+		guiHandler.NewPage(GUIPageToOpen.loadingContent);
 		ActiveObjects.loading = LanguageManager.GetString("loadVisualizeScene");
 		
 		yield return new WaitForEndOfFrame();

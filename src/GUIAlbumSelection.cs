@@ -109,7 +109,7 @@ public class GUIAlbumSelection : GUIPage
 			if(GUI.Button(takePictureRect, new GUIContent(LanguageManager.GetString("takeNewPicture"), cameraIcon), "StandartButton")) 
 			{
 				if(GuiActive)
-					az.NewPage(GUIPageToOpen.CameraScene);
+					guiHandler.NewPage(GUIPageToOpen.CameraScene);
 			}
 		}
 
@@ -261,7 +261,7 @@ public class GUIAlbumSelection : GUIPage
 				ActiveObjects.scene = clickedButton.content.idToOpen;
 
                 //Go to SceneInfo
-				az.NewPage(GUIPageToOpen.SceneInfo);
+				guiHandler.NewPage(GUIPageToOpen.SceneInfo);
 				break;	
 		}
 	}

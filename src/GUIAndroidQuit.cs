@@ -91,7 +91,7 @@ public class GUIAndroidQuit : GUIPage
 		GUI.Box(MessageRect, LanguageManager.GetString("androidQuit"), "StandartButtonCentered");
 		if(GUI.Button(cancelButtonRect, LanguageManager.GetString("cancel"), "StandartButtonCentered"))
 		{
-			az.Backwards();
+			guiHandler.Backwards();
 		}
 	}
     #endregion

@@ -49,7 +49,7 @@ public class GUIFurnitureMenu : GUIPage {
 		// is left as it is.
 		if (!DeviceProperties.isTablet) ScaleObject.SetActiveRecursively(false);
 		
-		az.NewScene (GUIPageToOpen.FurnitureScene, gameObject, (Camera[])FindObjectsOfType(typeof(Camera)));
+		guiHandler.NewScene (GUIPageToOpen.FurnitureScene, gameObject, (Camera[])FindObjectsOfType(typeof(Camera)));
 		
 		
 		//--------------------------------------------------------------------------------
@@ -131,7 +131,7 @@ public class GUIFurnitureMenu : GUIPage {
 		
 		if (!DeviceProperties.isTablet) {
 			if (GUI.Button(CatalogueButtonRect, new GUIContent(LanguageManager.GetString("addProduct"), productIcon), "StandartButton") && GuiActive) {
-				az.NewPage(GUIPageToOpen.VisualizeNavigation);
+				guiHandler.NewPage(GUIPageToOpen.VisualizeNavigation);
 				GuiActive = false;
 			}
 			
@@ -188,7 +188,7 @@ public class GUIFurnitureMenu : GUIPage {
 			GUI.Box(keepButtonRect, LanguageManager.GetString("Yes"), "StandartButtonCentered");
 			
 			if (GUI.Button(takeNewPictureButtonRect, LanguageManager.GetString("takeNewPicture"), "StandartButtonCentered")) {
-				az.NewPage(GUIPageToOpen.CameraScene);
+				guiHandler.NewPage(GUIPageToOpen.CameraScene);
 			}
 		}
 		

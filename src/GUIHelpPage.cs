@@ -56,7 +56,7 @@ public class GUIHelpPage : GUIPage {
 	
 	void GetHelpTextandFormat(){
 		// Reads openPages[1], so at least two pages must be open when this popup starts.
-		switch (az.openPages[1].pageId) {
+		switch (guiHandler.openPages[1].pageId) {
 		case GUIPageToOpen.SceneNavigation :
 			//navigation for the interactive scenes from with plugin without 
 			helpString = LanguageManager.GetString("sceneLoadHelpiPad");
@@ -98,7 +98,7 @@ public class GUIHelpPage : GUIPage {
 		
 		// Only tablets get a confirm button; on phones the full-page tap is the only way back.
 		if(DeviceProperties.isTablet){
-			if(GUI.Button(helpConfirmButtonRect, LanguageManager.GetString("confirm"), "StandartButtonCentered")) az.Backwards();
+			if(GUI.Button(helpConfirmButtonRect, LanguageManager.GetString("confirm"), "StandartButtonCentered")) guiHandler.Backwards();
 		}
 	}
 }

@@ -93,17 +93,17 @@ public class GUIInspirationNavigation : GUIPage {
 			case LinkedObj.Product:
 				Debug.Log("Show Product Page");
 				ActiveObjects.product = clickedButton.content.idToOpen;
-				az.NewPage(GUIPageToOpen.ProductInfo);
+				guiHandler.NewPage(GUIPageToOpen.ProductInfo);
 				break;
 			case LinkedObj.Designer:
 				Debug.Log("Show Designer Page");
 				ActiveObjects.designer = clickedButton.content.idToOpen;
-				az.NewPage(GUIPageToOpen.DesignerInfo);
+				guiHandler.NewPage(GUIPageToOpen.DesignerInfo);
 				break;
 			case LinkedObj.Shop:
 				Debug.Log("Show new Shop Page");
 				ActiveObjects.shop = clickedButton.content.idToOpen;
-				az.NewPage(GUIPageToOpen.ShopInfo);
+				guiHandler.NewPage(GUIPageToOpen.ShopInfo);
 				break;
 		}
 	}

@@ -42,7 +42,7 @@ public class GUIMainMenu : GUIPage {
 		
 		// Registers this object and all cameras in the scene as the Home scene before any page is
 		// opened.
-		az.NewScene( GUIPageToOpen.Home, this.gameObject, FindObjectsOfType(typeof(Camera)) as Camera[]);
+		guiHandler.NewScene( GUIPageToOpen.Home, this.gameObject, FindObjectsOfType(typeof(Camera)) as Camera[]);
 		SetRects();
 		
 		// Only takes effect when news is already available; otherwise it just keeps the news
@@ -100,7 +100,7 @@ public class GUIMainMenu : GUIPage {
 	
 	void Update() {
 		if(!GuiActive) return;
-		if(Input.GetKey(KeyCode.Escape)) az.NewPage(GUIPageToOpen.AndroidQuit);
+		if(Input.GetKey(KeyCode.Escape)) guiHandler.NewPage(GUIPageToOpen.AndroidQuit);
 	}
 	
 	
@@ -146,7 +146,7 @@ public class GUIMainMenu : GUIPage {
 		// ignored.
 		if(GUI.Button(logoRect, string.Empty, "LogoButton") && GuiActive){
 			//go to credits page
-			az.NewPage(GUIPageToOpen.Credits);
+			guiHandler.NewPage(GUIPageToOpen.Credits);
 		}
 		
 		if(NewsLoader.newsAvailable){
@@ -160,21 +160,21 @@ public class GUIMainMenu : GUIPage {
 		//left-right-buttons
 		if(!DeviceProperties.isTablet){
 			if(GUI.Button(CatalogueButtonRect, new GUIContent(LanguageManager.GetString("catalogue"), catalogueIcon), "StandartButton") && GuiActive){
-				az.NewPage(GUIPageToOpen.ProductNavigation);
+				guiHandler.NewPage(GUIPageToOpen.ProductNavigation);
 				// Deactivates this menu so a second tap cannot open another page in the same
 				// frame.
 				GuiActive = false;
 			}
 			if(GUI.Button(InspirationButtonRect, new GUIContent(LanguageManager.GetString("inspiration"), InspirationIcon), "StandartButton") && GuiActive){
-				az.NewPage(GUIPageToOpen.InspirationNavigation);
+				guiHandler.NewPage(GUIPageToOpen.InspirationNavigation);
 				GuiActive = false;
 			}
 			if(GUI.Button(VisualizeButtonRect, new GUIContent(LanguageManager.GetString("visualizePlural"), VisualizeIcon), "StandartButton") && GuiActive){
-				az.NewPage(GUIPageToOpen.SceneNavigation);
+				guiHandler.NewPage(GUIPageToOpen.SceneNavigation);
 				GuiActive = false;
 			}
 			if(GUI.Button(ShopButtonRect, new GUIContent(LanguageManager.GetString("shops"), ShopIcon), "StandartButton") && GuiActive){
-				az.NewPage(GUIPageToOpen.NextShop);
+				guiHandler.NewPage(GUIPageToOpen.NextShop);
 				GuiActive = false;
 
 			}

@@ -69,7 +69,7 @@ public class GUIModelNavigation : GUIPage {
 				Debug.Log("Instantiate Product");
 				// The product is placed in the scene and this navigation closes straight away.
 				InstantiateManager.InstantiateProduct(clickedButton.content.idToOpen);
-				az.Backwards();
+				guiHandler.Backwards();
 				break;
 		}
 	}

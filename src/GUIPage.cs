@@ -19,7 +19,7 @@ public class GUIPage : MonoBehaviour
 	protected GUISkin gSkin;
 	protected bool GuiActive;
 	protected int gDepth;
-	protected GUI_Handler az;
+	protected GUI_Handler guiHandler;
 	
 	private bool pageFading;
 	private float fadeSpeed = 0.05f;
@@ -72,7 +72,7 @@ public class GUIPage : MonoBehaviour
 		
 		// The handler and skin must be fetched before the button setup below, which reads styles
 		// from gSkin.
-		az = FindObjectOfType(typeof(GUI_Handler)) as GUI_Handler;
+		guiHandler = FindObjectOfType(typeof(GUI_Handler)) as GUI_Handler;
 		gSkin = GUI_Handler.usedGUISkin;
 		
 		this.SetupPageHandlerButtons(true, false, false);
@@ -189,7 +189,7 @@ public class GUIPage : MonoBehaviour
 			{
 				if (GuiActive)
 				{
-					az.NewPage(GUIPageToOpen.HelpPage);
+					guiHandler.NewPage(GUIPageToOpen.HelpPage);
 					showHelp = !showHelp;
 				}
 			}
@@ -200,7 +200,7 @@ public class GUIPage : MonoBehaviour
 			{
 				if (GuiActive)
 				{
-					az.NewPage(GUIPageToOpen.HelpPage);
+					guiHandler.NewPage(GUIPageToOpen.HelpPage);
 					showHelp = !showHelp;
 				}
 			}
@@ -221,13 +221,13 @@ public class GUIPage : MonoBehaviour
 		// page closes.
 		androidKeyLock = true;
 		
-		az.Backwards();
+		guiHandler.Backwards();
 		GuiActive = false;
 	}
 	
 	protected void Home()
 	{
-		az.HomeWithSaveCheck();
+		guiHandler.HomeWithSaveCheck();
 		GuiActive = false;
 	}
 	
@@ -256,12 +256,12 @@ public class GUIPage : MonoBehaviour
 		if (Input.GetKeyUp(KeyCode.Escape) && !androidKeyLock)
 		{
 			androidKeyLock = true;
-			az.Backwards();
+			guiHandler.Backwards();
 		}
 		else if (Input.GetKeyUp(KeyCode.Menu) && !androidKeyLock)
 		{
 			androidKeyLock = true;
-			az.HomeWithSaveCheck();
+			guiHandler.HomeWithSaveCheck();
 		}
 	}
 	

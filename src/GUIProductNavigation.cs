@@ -71,13 +71,13 @@ public class GUIProductNavigation : GUIPage
 		case LinkedObj.Product:
 			Debug.Log("Show Product Page");
 			ActiveObjects.product = clickedButton.content.idToOpen;
-			az.NewPage(GUIPageToOpen.ProductInfo);
+			guiHandler.NewPage(GUIPageToOpen.ProductInfo);
 			break;
 			
 		case LinkedObj.Designer:
 			Debug.Log("Show Designer Page");
 			ActiveObjects.designer = clickedButton.content.idToOpen;
-			az.NewPage(GUIPageToOpen.DesignerInfo);
+			guiHandler.NewPage(GUIPageToOpen.DesignerInfo);
 			break;
 		
 		case LinkedObj.Shop:

@@ -598,7 +598,7 @@ public class GUIProductPage : GUIPage {
 			if(GUI.Button(designerButtonRect, new GUIContent(LanguageManager.GetString("DesignerPortrait"),designerLogo), "StandartButton")&& GuiActive){
 				GuiActive = false;
 				ActiveObjects.designer = productInfos.designer_ID;
-				az.NewPage(GUIPageToOpen.DesignerInfo);
+				guiHandler.NewPage(GUIPageToOpen.DesignerInfo);
 			}
 		}
 		if(productWebURL != string.Empty){

@@ -50,7 +50,7 @@ public class GUISaveScene : GUIPage {
 				imagesavingDone = true;
 				// Closes the native dialog opened under status 0 before the main scene loads.
 				EtceteraAndroid.hideProgressDialog();
-				az.LoadMainSceneWithSceneImage();
+				guiHandler.LoadMainSceneWithSceneImage();
 
 				break;
 		}

@@ -275,7 +275,7 @@ public class GUISceneInfoPage : GUIPage {
 	IEnumerator ScaleImageUp()
 	{
 		ActiveObjects.loading = LanguageManager.GetString("loadVisualizeScene");
-		az.NewPage(GUIPageToOpen.loadingContent);
+		guiHandler.NewPage(GUIPageToOpen.loadingContent);
 		
 		// Re-read from the database so the accelerometer values passed to PhotoManager are the
 		// stored ones.

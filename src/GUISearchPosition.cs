@@ -77,7 +77,7 @@ public class GUISearchPosition : GUIPage {
 		if(GUI.Button(cancelButtonRect, LanguageManager.GetString("cancel"),"StandartButtonCentered"))
 		{
 			// Cancelling reports a failed search with a zero value.
-			az.LocationSearchFinished(false,0);
+			guiHandler.LocationSearchFinished(false,0);
 		}
 	}
 }

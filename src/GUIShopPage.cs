@@ -309,7 +309,7 @@ public class GUIShopPage : GUIPage
 
         if (GUI.Button(shopListButtonrect, new GUIContent(LanguageManager.GetString("allShops"),mapLogo), "StandartButton"))
 		{
-			az.NewPage(GUIPageToOpen.ShopNavigation);
+			guiHandler.NewPage(GUIPageToOpen.ShopNavigation);
 		}
 		
 		GUI.BeginGroup(textRect);

@@ -239,7 +239,7 @@ public class GUIToolTip : GUIPage
 			{
 				//open info page
 				ActiveObjects.product=productInformation.ID_intern;
-				az.NewPage(GUIPageToOpen.MinimalProductInfo);
+				guiHandler.NewPage(GUIPageToOpen.MinimalProductInfo);
 				GuiActive=false;
 			}
 			if(GUI.Button(dublicateButtonRect,dublicateIcon,"ToolTip")&&GuiActive)

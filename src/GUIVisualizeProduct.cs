@@ -56,7 +56,7 @@ public class GUIVisualizeProduct : GUIPage
 		if(GUI.Button(new Rect(Screen.width/2-.5f*buttonSizes,19*Screen.height/128,buttonSizes,buttonSizes),new GUIContent(LanguageManager.GetString("chooseImage"),PicImageIcon),"TakePictureButton")&&GuiActive)
 		{
 			//change page to navigation page
-			az.NewPage(GUIPageToOpen.SceneNavigation);
+			guiHandler.NewPage(GUIPageToOpen.SceneNavigation);
 		}
 		
 		if(showHelp)

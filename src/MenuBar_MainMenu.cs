@@ -56,7 +56,7 @@ public class MenuBar_MainMenu : GUIPage
 		shopButtonRect = CalculateRectOverflow(shopButtonRect, smallButtonStyle.overflow);
 		
 		GUI_Handler.OnPageCounterChanged += CheckForOpenPages;
-		az = FindObjectOfType(typeof(GUI_Handler)) as GUI_Handler;
+		guiHandler = FindObjectOfType(typeof(GUI_Handler)) as GUI_Handler;
 		
 		androidBarRect = new Rect(0, Screen.height - 2, Screen.width, 2);
 	}
@@ -72,7 +72,7 @@ public class MenuBar_MainMenu : GUIPage
 			buttonToggle[i] = false;
 		}
 		
-		switch(az.openPages[0].pageId)
+		switch(guiHandler.openPages[0].pageId)
 		{
 			case GUIPageToOpen.ProductNavigation:
 				buttonToggle[1] = true;
@@ -109,7 +109,7 @@ public class MenuBar_MainMenu : GUIPage
 			if(test == false)
 			{
 				buttonToggle[0] = true;
-				az.Home();
+				guiHandler.Home();
 			}
 		}
 
@@ -119,7 +119,7 @@ public class MenuBar_MainMenu : GUIPage
 			if(test == false)
 			{
 				buttonToggle[1] = true;
-				az.NewPage(GUIPageToOpen.ProductNavigation);
+				guiHandler.NewPage(GUIPageToOpen.ProductNavigation);
 			}
 		}
 		test = buttonToggle[2];
@@ -128,7 +128,7 @@ public class MenuBar_MainMenu : GUIPage
 			if(test == false)
 			{
 				buttonToggle[2] = true;
-				az.NewPage(GUIPageToOpen.InspirationNavigation);
+				guiHandler.NewPage(GUIPageToOpen.InspirationNavigation);
 			}
 		}
 		
@@ -138,7 +138,7 @@ public class MenuBar_MainMenu : GUIPage
 			if(test == false)
 			{
 				buttonToggle[3] = true;
-				az.NewPage(GUIPageToOpen.SceneNavigation);
+				guiHandler.NewPage(GUIPageToOpen.SceneNavigation);
 			}
 		}
 		
@@ -148,7 +148,7 @@ public class MenuBar_MainMenu : GUIPage
 			if(test == false)
 			{
 				buttonToggle[4] = true;
-				az.NewPage(GUIPageToOpen.NextShop);
+				guiHandler.NewPage(GUIPageToOpen.NextShop);
 			}
 		}
 		

@@ -45,9 +45,9 @@ public class MenuBar_VisualizeMenu : GUIPage
 
         GUI_Handler.OnPageCounterChanged += new GUI_Handler.PageCounterEventHandler(CheckForOpenPages);
 
-        // az is dereferenced in CheckForOpenPages and OnGUI, so a scene without a GUI_Handler
+        // guiHandler is dereferenced in CheckForOpenPages and OnGUI, so a scene without a GUI_Handler
         // fails at the first page change or the first draw.
-        az = Object.FindObjectOfType(typeof(GUI_Handler)) as GUI_Handler;
+        guiHandler = Object.FindObjectOfType(typeof(GUI_Handler)) as GUI_Handler;
 
         ScaleObject = GameObject.Find("ScaleObject");
         // The scale overlay starts hidden so that scalingOn (false) and the visible state agree
@@ -111,8 +111,8 @@ public class MenuBar_VisualizeMenu : GUIPage
         buttonToggle[4] = false;
 
         // Durchlaufen aller Offenen Pages
-        for (int i = (az.openPages.Count - 1); i > -1; i--) {
-            switch (az.openPages[i].pageId) {
+        for (int i = (guiHandler.openPages.Count - 1); i > -1; i--) {
+            switch (guiHandler.openPages[i].pageId) {
                 case GUIPageToOpen.VisualizeNavigation:
                     buttonToggle[1] = true;
                     break;
@@ -146,7 +146,7 @@ public class MenuBar_VisualizeMenu : GUIPage
         if (GUI.Toggle(homeButtonRect, buttonToggle[0], new GUIContent(LanguageManager.GetString("home"), homeIcon), "MenuBarButton") != lastToggle) {
             if (!lastToggle) {
                 buttonToggle[0] = true;
-                az.HomeWithSaveCheck();
+                guiHandler.HomeWithSaveCheck();
             }
         }
 
@@ -155,7 +155,7 @@ public class MenuBar_VisualizeMenu : GUIPage
         if (GUI.Toggle(catalogueButtonRect, buttonToggle[1], new GUIContent(LanguageManager.GetString("addProduct"), visualizeIcon), "MenuBarButton") != lastToggle) {
             if (!lastToggle) {
                 buttonToggle[1] = true;
-                az.NewPage(GUIPageToOpen.VisualizeNavigation);
+                guiHandler.NewPage(GUIPageToOpen.VisualizeNavigation);
             }
         }
 
