@@ -6,7 +6,7 @@ using StbImageWriteSharp;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: the room photo, the visualize scene, placing, dragging, snapping, scale, tooltip and colours.
+// The room photo, the visualize scene, placing, dragging, snapping, scale, tooltip and colours.
 public class FurnishTests
 {
 	static HostSettings Start(Action<HostSettings> change = null) { return Harness.Start(change); }

@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: news, credits, quit, nearest shop by GPS, database error page, tablet menu bar, language, quality.
+// News, credits, quit, nearest shop by GPS, database error page, tablet menu bar, language, quality.
 public class MainMenuTests
 {
 	static HostSettings Start(Action<HostSettings> change = null) { return Harness.Start(change); }

@@ -5,7 +5,7 @@ using JPGEncoding;
 using UnityEngine;
 using Xunit;
 
-/// <summary>My rooms (issue 5): albums, a saved room, help, and the save database's rules.</summary>
+/// <summary>My rooms: albums, a saved room, help, and the save database's rules.</summary>
 public class RoomsTests
 {
 	// 1 October 2013, 12:00 UTC, and one day in seconds: the list headers are the days

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Saving the furnished room, and going home with the save question (issue 7).</summary>
+/// <summary>Saving the furnished room, and going home with the save question.</summary>
 public class SaveTests
 {
 	static LoadAndSaveAcess Db { get { return DatabaseManager.loadAndSaveAcessObject; } }
