@@ -281,9 +281,9 @@ public class GUISceneInfoPage : GUIPage {
 		// stored ones.
 		SceneInformation sceneInformation = DatabaseManager.loadAndSaveAcessObject.GetSceneInformation(ActiveObjects.scene);
 		float[] accelData = new float[3];
-		accelData[0] = (float) sceneInformation.acellerometerValues.x;
-		accelData[1] = (float) sceneInformation.acellerometerValues.y;
-		accelData[2] = (float) sceneInformation.acellerometerValues.z;
+		accelData[0] = sceneInformation.acellerometerValues.x;
+		accelData[1] = sceneInformation.acellerometerValues.y;
+		accelData[2] = sceneInformation.acellerometerValues.z;
 		PhotoManager.parseAccelData(accelData);
 
 		PhotoManager.LoadImg(FileManager.savePath+sceneInformation.Albumid+"/AlbumBackground.jpg");
