@@ -333,10 +333,10 @@ public class GUIPage : MonoBehaviour
 		
 		// A final offset of at least one screen height counts as off screen, so false is reported;
 		// otherwise true.
-		bool pageFadedOut = fadePosition >= Screen.height ? false : true;
+		bool pageActive = fadePosition >= Screen.height ? false : true;
 		
 		if (OnPageFadingEnded != null)
-			 OnPageFadingEnded(pageFadedOut, gameObject);
+			 OnPageFadingEnded(pageActive, gameObject);
 	}
 
 	/// <summary>

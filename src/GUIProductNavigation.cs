@@ -27,23 +27,23 @@ public class GUIProductNavigation : GUIPage
 	{
 		ListPosition[] Positions = new ListPosition[4];
 		
-		int center = 0;
+		int gap = 0;
 		if (DeviceProperties.isTablet)
 		{
-			center = 10*Screen.height/768;
-			Positions[0] = new ListPosition(0,728*Screen.height/768,438*Screen.height/768,3*center);
-			Positions[1] = new ListPosition(1,425*Screen.height/768,264*Screen.height/768,3*center);
-			Positions[2] = new ListPosition(2,217*Screen.height/768,176*Screen.height/768,3*center);
-			Positions[3] = new ListPosition(3,70*Screen.height/768,117*Screen.height/768,3*center);
+			gap = 10*Screen.height/768;
+			Positions[0] = new ListPosition(0,728*Screen.height/768,438*Screen.height/768,3*gap);
+			Positions[1] = new ListPosition(1,425*Screen.height/768,264*Screen.height/768,3*gap);
+			Positions[2] = new ListPosition(2,217*Screen.height/768,176*Screen.height/768,3*gap);
+			Positions[3] = new ListPosition(3,70*Screen.height/768,117*Screen.height/768,3*gap);
 			
 			return Positions;
 		}
 		
-		center = Screen.height/64;
-		Positions[0] = new ListPosition(0,Screen.height,(Screen.height - 95*Screen.height/640 - 10*center)/7 * 8,3*center);
-		Positions[1] = new ListPosition(1,346*Screen.height/640,(Screen.height - 95*Screen.height/640 - 10*center)/7 * 4,3*center);
-		Positions[2] = new ListPosition(2,188*Screen.height/640,(Screen.height - 95*Screen.height/640 - 10*center)/7 * 2,3*center);
-		Positions[3] = new ListPosition(3,95*Screen.height/640,(Screen.height - 95*Screen.height/640 - 10*center)/7 * 1,3*center);
+		gap = Screen.height/64;
+		Positions[0] = new ListPosition(0,Screen.height,(Screen.height - 95*Screen.height/640 - 10*gap)/7 * 8,3*gap);
+		Positions[1] = new ListPosition(1,346*Screen.height/640,(Screen.height - 95*Screen.height/640 - 10*gap)/7 * 4,3*gap);
+		Positions[2] = new ListPosition(2,188*Screen.height/640,(Screen.height - 95*Screen.height/640 - 10*gap)/7 * 2,3*gap);
+		Positions[3] = new ListPosition(3,95*Screen.height/640,(Screen.height - 95*Screen.height/640 - 10*gap)/7 * 1,3*gap);
 		
 		return Positions;
 	}

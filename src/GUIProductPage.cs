@@ -399,14 +399,14 @@ public class GUIProductPage : GUIPage {
 		}
 
 		InputState currentState = InputState.None;
-		Vector2 ScalePos = Vector2.zero;
+		Vector2 firstPos = Vector2.zero;
 		Vector2 secondPos = Vector2.zero;
 
 		AndroidBack();
 
 		if(Input.touchCount > 0){
 			// Touch y is flipped because GUI coordinates grow downward from the top.
-			ScalePos = new Vector2(Input.GetTouch(0).position.x, Screen.height - Input.GetTouch(0).position.y);
+			firstPos = new Vector2(Input.GetTouch(0).position.x, Screen.height - Input.GetTouch(0).position.y);
 			
 			switch(Input.GetTouch(0).phase){
 			case TouchPhase.Began:
@@ -426,7 +426,7 @@ public class GUIProductPage : GUIPage {
 				break;
 			}
 		}else{
-			ScalePos = Vector2.zero;
+			firstPos = Vector2.zero;
 			currentState = InputState.None;
 		}
 
@@ -435,12 +435,12 @@ public class GUIProductPage : GUIPage {
 			if(Input.GetTouch(1).phase == TouchPhase.Began){
 				// Pinch works on squared finger distance. Doubling the spread quarters the field
 				// of view, which is then clamped to fovMin–fovMax.
-				Startdist = (secondPos-ScalePos).sqrMagnitude;
+				Startdist = (secondPos-firstPos).sqrMagnitude;
 				StartFOV = camera.fieldOfView;
 				// On the frame the second finger lands, only the start values are stored.
 				return;
 			}else{
-				float newFOV = StartFOV*Startdist/(secondPos-ScalePos).sqrMagnitude;
+				float newFOV = StartFOV*Startdist/(secondPos-firstPos).sqrMagnitude;
 				camera.fieldOfView = Mathf.Clamp(newFOV, fovMin,fovMax);
 				// While pinching, the first finger does not also scroll or rotate.
 				currentState = InputState.None;
@@ -450,41 +450,41 @@ public class GUIProductPage : GUIPage {
 		switch(currentState){
 		case InputState.Began:
 
-			if(textRect.Contains(ScalePos)){
+			if(textRect.Contains(firstPos)){
 				// Text that fits its box is not dragged, but the start values are still recorded.
 				if(variableTextRect.height >textRect.height){
 					dragActive = true;
 					showSlider = true;
 				}
-				InputStartPos = ScalePos;
+				InputStartPos = firstPos;
 				dragStart = variableTextRect.y;
 				startFrame = Time.frameCount;
 				dragSpeed = 0;
 			}
-			if(show3dModell && imageRect.Contains(ScalePos)){
+			if(show3dModell && imageRect.Contains(firstPos)){
 				rotationModell = true;
 				parentRotationStart = rotationParent.transform.eulerAngles;
 				modelRotationStart = asset.transform.localRotation;
-				InputStartPos = ScalePos;
+				InputStartPos = firstPos;
 			}
 
 			break;
 		case InputState.Active:
 			if(dragActive){
-				variableTextRect = new Rect(variableTextRect.x, dragStart + ScalePos.y - InputStartPos.y, variableTextRect.width, variableTextRect.height);
+				variableTextRect = new Rect(variableTextRect.x, dragStart + firstPos.y - InputStartPos.y, variableTextRect.width, variableTextRect.height);
 			}
 			if(rotationModell){
 				
-				asset.transform.localRotation = modelRotationStart * Quaternion.AngleAxis((InputStartPos.x-ScalePos.x),Vector3.up);
+				asset.transform.localRotation = modelRotationStart * Quaternion.AngleAxis((InputStartPos.x-firstPos.x),Vector3.up);
 				// Vertical drag changes the pivot's pitch, kept within 270–359 degrees so the
 				// model cannot be flipped over.
-				rotationParent.transform.localRotation = Quaternion.Euler(new Vector3(Mathf.Clamp(parentRotationStart.x + (InputStartPos.y-ScalePos.y),270,359),parentRotationStart.y,parentRotationStart.z));
+				rotationParent.transform.localRotation = Quaternion.Euler(new Vector3(Mathf.Clamp(parentRotationStart.x + (InputStartPos.y-firstPos.y),270,359),parentRotationStart.y,parentRotationStart.z));
 			}
 			break;
 		case InputState.Ended:
 			if(dragActive){
 				// Release speed is measured in pixels per frame, averaged over the whole drag.
-				dragSpeed = (InputStartPos.y-ScalePos.y)/(Time.frameCount-startFrame);
+				dragSpeed = (InputStartPos.y-firstPos.y)/(Time.frameCount-startFrame);
 			}
 			dragActive = false;
 			rotationModell = false;
@@ -533,18 +533,18 @@ public class GUIProductPage : GUIPage {
 	/// below its width.
 	/// </summary>
 	void RecalcSliderRect(){
-		float sliderWidth = textRect.height/variableTextRect.height;
+		float sliderHeight = textRect.height/variableTextRect.height;
 		
-		sliderWidth = Mathf.Clamp((textRect.height-variableTextRect.y)/variableTextRect.height, 0, sliderWidth);
-		sliderWidth = Mathf.Clamp((variableTextRect.y + variableTextRect.height)/variableTextRect.height, 0, sliderWidth);
+		sliderHeight = Mathf.Clamp((textRect.height-variableTextRect.y)/variableTextRect.height, 0, sliderHeight);
+		sliderHeight = Mathf.Clamp((variableTextRect.y + variableTextRect.height)/variableTextRect.height, 0, sliderHeight);
 		
-		sliderWidth = sliderWidth * textRect.height;
-		sliderWidth = Mathf.Max(sliderWidth, sliderRect.width);
+		sliderHeight = sliderHeight * textRect.height;
+		sliderHeight = Mathf.Max(sliderHeight, sliderRect.width);
 		
 		sliderRect = new Rect(sliderRect.x, 
-		                      Mathf.Clamp(textRect.y+(-1f*variableTextRect.y)*textRect.height/variableTextRect.height, textRect.y, textRect.y+textRect.height-(sliderWidth)), 
+		                      Mathf.Clamp(textRect.y+(-1f*variableTextRect.y)*textRect.height/variableTextRect.height, textRect.y, textRect.y+textRect.height-(sliderHeight)), 
 		                      sliderRect.width, 
-		                      sliderWidth);
+		                      sliderHeight);
 	}
 
 	protected override void OnPageClose() {
