@@ -54,7 +54,6 @@ public class VisualMarker {
 	/// wins.
 	/// </summary>
 	public Mesh GetCorrectMesh(Transform target){
-		Mesh locMesh;
 		List<Mesh> meshList = new List<Mesh>();
 		MeshFilter[] filterList = target.GetComponentsInChildren<MeshFilter>();
 		SkinnedMeshRenderer[] renderList = target.GetComponentsInChildren<SkinnedMeshRenderer>();
@@ -67,38 +66,37 @@ public class VisualMarker {
 				meshList.Add(renderList[i].sharedMesh);
 			}
 		}
-		locMesh = FindLargestMesh(meshList);
-		return locMesh;
+		return FindLargestMesh(meshList);
 	}
 
 	Mesh FindLargestMesh(List<Mesh> listToSort){
 		Mesh locMesh = null;
-		float help = 0;
-		float locFloat = 0;
+		float largestVolume = 0;
+		float locVolume = 0;
 		foreach (Mesh testMesh in listToSort) {
 			// A mesh with zero volume is never picked; an empty list returns null.
-			locFloat = testMesh.bounds.size.x*testMesh.bounds.size.y*testMesh.bounds.size.z;
-			if(locFloat > help){
+			locVolume = testMesh.bounds.size.x*testMesh.bounds.size.y*testMesh.bounds.size.z;
+			if(locVolume > largestVolume){
 				locMesh = testMesh;
-				help = locFloat;
+				largestVolume = locVolume;
 			}
 		}
 		return locMesh;
 	}
 
 	bool IsControlledByTargetTransform(Transform target, Transform toCheck){
-		if( target == CheckforCollider(toCheck)){
+		if( target == FindTaggedAncestor(toCheck)){
 			return true;
 		} else {
 			return false;
 		}
 	}
 	
-	Transform CheckforCollider(Transform _transform){
+	Transform FindTaggedAncestor(Transform _transform){
 		if(_transform.gameObject.CompareTag(ObjectDraggerInfo.furnitureTag) || _transform.gameObject.CompareTag(ObjectDraggerInfo.accessoireTag)){
 			return _transform;
 		} else if(_transform.parent != null){
-			return CheckforCollider(_transform.parent);
+			return FindTaggedAncestor(_transform.parent);
 		} else {
 			return null;
 		}
@@ -134,16 +132,15 @@ public class VisualMarker {
 				}
 	}
 
-	public void UpdateMarker(float markersize, GameObject locMarker){
-		GameObject m = locMarker;
+	public void UpdateMarker(float markersize, GameObject marker){
 		// A size of 0 or less hides the marker.
-		m.active = true;
+		marker.active = true;
 		if(markersize <= 0){
-			m.active = false; return;
+			marker.active = false; return;
 		} else if (markersize>50f){
 			markersize=50f;
 		}
-		MeshFilter locMeshFilter= m.GetComponent<MeshFilter>();
+		MeshFilter locMeshFilter= marker.GetComponent<MeshFilter>();
 		// The ring mesh of before is the marker's own; it is destroyed, not left behind.
 		Object.Destroy(locMeshFilter.sharedMesh);
 		locMeshFilter.mesh = CreateMarkerMesh(markersize);
@@ -157,17 +154,17 @@ public class VisualMarker {
 		// The dash count is the circumference divided by 3*lineLength, rounded up, with 4 vertices
 		// per dash. Each dash is 0.14 long, which leaves gaps between dashes. For example, size 1
 		// gives 2π/0.21 ≈ 29.9, so 30 dashes, 120 vertices and 180 indices.
-		int nQuads = 4 * Mathf.CeilToInt(markersize * 2 * Mathf.PI / (3 * lineLength));
+		int vertexCount = 4 * Mathf.CeilToInt(markersize * 2 * Mathf.PI / (3 * lineLength));
 		
-		Vector3[] vertices = new Vector3[nQuads];
-		Vector2[] UVs = new Vector2[nQuads];
-		int[] tris = new int[nQuads/4*6];
+		Vector3[] vertices = new Vector3[vertexCount];
+		Vector2[] UVs = new Vector2[vertexCount];
+		int[] tris = new int[vertexCount/4*6];
 		
 		Mesh mesh = new Mesh();
 		
-		for(int i = 0; i < nQuads; i += 4){
+		for(int i = 0; i < vertexCount; i += 4){
 			//Create Vertices
-			Vector3 locPoint = new Vector3(Mathf.Cos(2F*Mathf.PI*i/nQuads),0.002f,Mathf.Sin(2F*Mathf.PI*i/nQuads));
+			Vector3 locPoint = new Vector3(Mathf.Cos(2F*Mathf.PI*i/vertexCount),0.002f,Mathf.Sin(2F*Mathf.PI*i/vertexCount));
 			Vector3 locCross = Vector3.Cross(Vector3.up,locPoint);
 			vertices[i] = locPoint*markersize-locPoint*lineThickness-locCross*lineLength;
 			vertices[i+1] = locPoint*markersize+locPoint*lineThickness-locCross*lineLength;
@@ -184,7 +181,7 @@ public class VisualMarker {
 
 		//Create MeshArray
 		int k = 0;
-		for( int j = 0; j < nQuads; j += 4){
+		for( int j = 0; j < vertexCount; j += 4){
 			tris[k] = j; tris[k+1] = j+1; tris[k+2] = j+2; tris[k+3] = j; tris[k+4] = j+2; tris[k+5] = j+3;
 			k += 6;
 		}
