@@ -794,13 +794,13 @@ public class ProductNavigationShopAcess {
     {
         con.Open();
 
-        string returnLanguage = language;
-        string returnLanguageNav = language;
+        string navigationLanguage = language;
+        string productLanguage = language;
         // Products and shops only have de, fr and it columns, while navigation headers also have
         // an en column. So two language keys are kept: "en" gives English folder headers with
         // German product and shop names, and an unknown code such as "es" gives en and de.
-        if (returnLanguage != "de" && returnLanguage != "fr" && returnLanguage != "it" && returnLanguage != "en") returnLanguage = "en";
-        if (returnLanguageNav != "de" && returnLanguageNav != "fr" && returnLanguageNav != "it") returnLanguageNav = "de";
+        if (navigationLanguage != "de" && navigationLanguage != "fr" && navigationLanguage != "it" && navigationLanguage != "en") navigationLanguage = "en";
+        if (productLanguage != "de" && productLanguage != "fr" && productLanguage != "it") productLanguage = "de";
 
         List<NavigationPoint> returnObj = new List<NavigationPoint>();
 
@@ -812,7 +812,7 @@ public class ProductNavigationShopAcess {
 
         // The column name is built by concatenation. Only the three codes allowed above can reach
         // it, so the result is always an existing column such as product_header_fr.
-        SQLiteCommand commandProduct = new SQLiteCommand("Select ID_intern, product_header_" + returnLanguageNav + ", image_path, image_version FROM ProductList WHERE ID_intern = @intern_ID AND product_activated = '1'", con);
+        SQLiteCommand commandProduct = new SQLiteCommand("Select ID_intern, product_header_" + productLanguage + ", image_path, image_version FROM ProductList WHERE ID_intern = @intern_ID AND product_activated = '1'", con);
         commandProduct.Parameters.Add(new SQLiteParameter("@intern_ID"));
 
         SQLiteCommand commandDesigner = new SQLiteCommand("Select designer_ID, designer_header, designer_image_path, designer_image_version FROM designers WHERE designer_ID = @designer_ID AND designer_activated = '1'", con);
@@ -820,7 +820,7 @@ public class ProductNavigationShopAcess {
 
         // Shop names use the de/fr/it fallback, like product headers. Designer headers have no
         // language variant.
-        SQLiteCommand commandShop = new SQLiteCommand("Select shop_ID, shop_name_" + returnLanguageNav + ", shop_image_path, shop_image_version FROM ShopList WHERE shop_ID = @shop_ID AND shop_activated = '1';", con);
+        SQLiteCommand commandShop = new SQLiteCommand("Select shop_ID, shop_name_" + productLanguage + ", shop_image_path, shop_image_version FROM ShopList WHERE shop_ID = @shop_ID AND shop_activated = '1';", con);
         commandShop.Parameters.Add(new SQLiteParameter("@shop_ID"));
 
         try
@@ -909,7 +909,7 @@ public class ProductNavigationShopAcess {
 
             // Subfolders of this node are appended after all linked designers, products and shops,
             // in their own folderOrder. A folder therefore never appears between linked items.
-            commandLinking = new SQLiteCommand("Select navigation_ID, header_" + returnLanguage + ", image_path, image_version FROM navigation_info WHERE navparent_ID = @NavigationID ORDER BY folderOrder", con);
+            commandLinking = new SQLiteCommand("Select navigation_ID, header_" + navigationLanguage + ", image_path, image_version FROM navigation_info WHERE navparent_ID = @NavigationID ORDER BY folderOrder", con);
             commandLinking.Parameters.Add(new SQLiteParameter("@NavigationID"));
             commandLinking.Parameters["@NavigationID"].Value = NavigationID;
 
@@ -950,10 +950,10 @@ public class ProductNavigationShopAcess {
     {
         con.Open();
 
-        string returnLanguage = language;
-        string returnLanguageNav = language;
-        if (returnLanguage != "de" && returnLanguage != "fr" && returnLanguage != "it" && returnLanguage != "en") returnLanguage = "en";
-        if (returnLanguageNav != "de" && returnLanguageNav != "fr" && returnLanguageNav != "it") returnLanguageNav = "de";
+        string navigationLanguage = language;
+        string productLanguage = language;
+        if (navigationLanguage != "de" && navigationLanguage != "fr" && navigationLanguage != "it" && navigationLanguage != "en") navigationLanguage = "en";
+        if (productLanguage != "de" && productLanguage != "fr" && productLanguage != "it") productLanguage = "de";
 
         List<NavigationPoint> returnObj = new List<NavigationPoint>();
         
@@ -963,7 +963,7 @@ public class ProductNavigationShopAcess {
 
         // The SQL already excludes rows whose modell_path is NULL, so reading column 4 as a string
         // below does not meet a NULL. Empty paths are still filtered in code.
-        SQLiteCommand commandProduct = new SQLiteCommand("Select ID_intern, product_header_" + returnLanguageNav + ", image_path, image_version, modell_path FROM ProductList WHERE ID_intern = @intern_ID AND product_activated = '1' AND modell_path IS NOT NULL", con);
+        SQLiteCommand commandProduct = new SQLiteCommand("Select ID_intern, product_header_" + productLanguage + ", image_path, image_version, modell_path FROM ProductList WHERE ID_intern = @intern_ID AND product_activated = '1' AND modell_path IS NOT NULL", con);
         commandProduct.Parameters.Add(new SQLiteParameter("@intern_ID"));
         int counter = 0;
         try
@@ -999,7 +999,7 @@ public class ProductNavigationShopAcess {
             }
             // Only child folders flagged has3D_modell are listed. The flag is compared with '1' in
             // the same way as the activation flags.
-            SQLiteCommand commandNavigation = new SQLiteCommand("Select navigation_ID, header_" + returnLanguage + ", image_path, image_version FROM navigation_info WHERE navparent_ID = @NavigationID AND has3D_modell = '1' ORDER BY folderOrder", con);
+            SQLiteCommand commandNavigation = new SQLiteCommand("Select navigation_ID, header_" + navigationLanguage + ", image_path, image_version FROM navigation_info WHERE navparent_ID = @NavigationID AND has3D_modell = '1' ORDER BY folderOrder", con);
             commandNavigation.Parameters.Add(new SQLiteParameter("@NavigationID"));
             commandNavigation.Parameters["@NavigationID"].Value = NavigationID;
 
@@ -1059,7 +1059,7 @@ public class ProductNavigationShopAcess {
 
         List<NavigationPoint> returnObj = new List<NavigationPoint>();
 
-        bool removeCategoryName = true;
+        bool showCategoryName = true;
 
         string categoryString = string.Empty;
 
@@ -1069,7 +1069,7 @@ public class ProductNavigationShopAcess {
         {
             // If any requested category is "Inspiration", the header is blanked for every returned
             // row, not just the matching one.
-            if (category[i] == "Inspiration") removeCategoryName = false;
+            if (category[i] == "Inspiration") showCategoryName = false;
 
             categoryString += "menu_item = @category" + i;
             if (i > 0) categoryString += " OR ";
@@ -1098,7 +1098,7 @@ public class ProductNavigationShopAcess {
                     returnObj[counter].idToOpen = r.GetInt32(0);
                     // The header is read without a NULL check. A top-level entry with no header in
                     // the requested language throws, and the catch below handles it.
-                    if (removeCategoryName) returnObj[counter].header = r.GetString(1);
+                    if (showCategoryName) returnObj[counter].header = r.GetString(1);
                     else returnObj[counter].header = string.Empty;
                     returnObj[counter].imgPath = r.GetString(2);
                     returnObj[counter].imgVersion = r.GetInt32(3);
