@@ -259,22 +259,22 @@ public class WebUpdateManager : MonoBehaviour {
             NavigationMenuObject[] navigationMenus = new NavigationMenuObject[navigationCount];
             for(int i = 0; i < navigationCount; i++) {
                 navigationMenus[i] = new NavigationMenuObject();
-                int foo = 0;
+                int parsedValue = 0;
                 IDictionary tmp = (((IDictionary)(table["data"]))["navigationinfos"] as object[])[i] as IDictionary;
-                int.TryParse(tmp[("navigation_ID")] as string, out foo);
-                navigationMenus[i].navigation_ID = foo;
+                int.TryParse(tmp[("navigation_ID")] as string, out parsedValue);
+                navigationMenus[i].navigation_ID = parsedValue;
                 
-                foo = -1;
-                int.TryParse(tmp["navparent_ID"] as string, out foo);
-                navigationMenus[i].navparent_ID = foo;
+                parsedValue = -1;
+                int.TryParse(tmp["navparent_ID"] as string, out parsedValue);
+                navigationMenus[i].navparent_ID = parsedValue;
                 
-                foo = 0;
-                int.TryParse(tmp["order"] as string, out foo);
-                navigationMenus[i].folderOrder = foo;
+                parsedValue = 0;
+                int.TryParse(tmp["order"] as string, out parsedValue);
+                navigationMenus[i].folderOrder = parsedValue;
                 navigationMenus[i].image_path = tmp["thumbnail"] as string;	
-                foo = 0;
-                int.TryParse(tmp["thumbnail_version"] as string, out foo);
-                navigationMenus[i].image_version = foo;
+                parsedValue = 0;
+                int.TryParse(tmp["thumbnail_version"] as string, out parsedValue);
+                navigationMenus[i].image_version = parsedValue;
                 if(int.Parse(tmp["3D_modell"] as string) == 0) {
                     navigationMenus[i].has3D_modell = false;
                 } else {
@@ -300,22 +300,22 @@ public class WebUpdateManager : MonoBehaviour {
             NavigationLinkObject[] navigationLinks = new NavigationLinkObject[linkCount];
             for(int i = 0; i < linkCount; i++) {
                 navigationLinks[i] = new NavigationLinkObject();
-                int foo = 0;
+                int parsedValue = 0;
                 IDictionary tmp = (((IDictionary)(table["data"]))["navigationproducts"] as object[])[i] as IDictionary;
-                int.TryParse(tmp[("ID_intern_navigation")] as string, out foo);
-                navigationLinks[i].AutoincrementID = foo;
-                foo = -1;
-                int.TryParse(tmp["navigation_ID"] as string, out foo);
-                navigationLinks[i].navigation_ID = foo;
-                foo = 0;
-                int.TryParse(tmp["order"] as string, out foo);
-                navigationLinks[i].folderOrder = foo;
-                foo = 0;
-                int.TryParse(tmp["shop_ID"] as string, out foo);
-                navigationLinks[i].shop_ID = foo;
-                foo = 0;
-                int.TryParse(tmp["ID_intern"] as string, out foo);
-                navigationLinks[i].intern_ID = foo;
+                int.TryParse(tmp[("ID_intern_navigation")] as string, out parsedValue);
+                navigationLinks[i].AutoincrementID = parsedValue;
+                parsedValue = -1;
+                int.TryParse(tmp["navigation_ID"] as string, out parsedValue);
+                navigationLinks[i].navigation_ID = parsedValue;
+                parsedValue = 0;
+                int.TryParse(tmp["order"] as string, out parsedValue);
+                navigationLinks[i].folderOrder = parsedValue;
+                parsedValue = 0;
+                int.TryParse(tmp["shop_ID"] as string, out parsedValue);
+                navigationLinks[i].shop_ID = parsedValue;
+                parsedValue = 0;
+                int.TryParse(tmp["ID_intern"] as string, out parsedValue);
+                navigationLinks[i].intern_ID = parsedValue;
                 navigationLinks[i].designer_ID = int.Parse(tmp["designer_ID"] as string);
             }
             DatabaseManager.ClearNavigationLinkTable();
@@ -345,9 +345,9 @@ public class WebUpdateManager : MonoBehaviour {
                 designers[i].designer_description_fr = tmp["designer_description_fr"] as string;
                 designers[i].designer_description_it = tmp["designer_description_it"] as string;
                 designers[i].designer_image_path = tmp["designer_image_path"] as string;
-                int foo = 0;
-                int.TryParse(tmp["designer_image_version"] as string, out foo);
-                designers[i].designer_image_version = foo;
+                int parsedValue = 0;
+                int.TryParse(tmp["designer_image_version"] as string, out parsedValue);
+                designers[i].designer_image_version = parsedValue;
             }
             DatabaseManager.ClearDesignerTable();
             DatabaseManager.SaveDesigners(designers);
