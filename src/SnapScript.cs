@@ -84,25 +84,25 @@ public class SnapScript : MonoBehaviour {
 		ExternLeftSnapPoints = new GameObject[Mathf.Max(globalLeftPointList.Length - MyLeftSnapPoints.Length,0)];
 		ExternRigthtSnapPoints = new GameObject[Mathf.Max(globalRightPointList.Length - MyRightSnapPoints.Length,0)];
 
-		int j = ExternLeftSnapPoints.Length-1; bool b;
+		int j = ExternLeftSnapPoints.Length-1; bool isOwnPoint;
 		for (int i = globalLeftPointList.Length-1; i > -1; i--) {
-			b = false;
+			isOwnPoint = false;
 			for (int k = MyLeftSnapPoints.Length-1; k > -1; k--) {
 				if(globalLeftPointList[i] == MyLeftSnapPoints[k]){
-					b = true; break;
+					isOwnPoint = true; break;
 				}
-			}if(!b && j>-1){
+			}if(!isOwnPoint && j>-1){
 				ExternLeftSnapPoints[j] = globalLeftPointList[i]; j--;
 			}
 		}
 		j = ExternRigthtSnapPoints.Length-1;
 		for (int i = globalRightPointList.Length-1; i > -1; i--) {
-			b = false;
+			isOwnPoint = false;
 			for (int k = MyRightSnapPoints.Length-1; k > -1; k--) {
 				if(globalRightPointList[i] == MyRightSnapPoints[k]){
-					b = true; break;
+					isOwnPoint = true; break;
 				}
-			}if(!b && j>-1){
+			}if(!isOwnPoint && j>-1){
 				ExternRigthtSnapPoints[j] = globalRightPointList[i]; j--;
 			}
 		}
