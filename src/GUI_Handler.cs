@@ -31,8 +31,8 @@ public class GUI_Handler : MonoBehaviour
 	/// Index 0 is the topmost page and the last index is the scene's base menu, because new pages
 	/// are inserted at 0.
 	/// </summary>
-	public List<PageInstance> openPages	{get{return lastPage;}}
-	List<PageInstance> lastPage;
+	public List<PageInstance> openPages	{get{return pageStack;}}
+	List<PageInstance> pageStack;
 	
 	#endregion
 	
@@ -54,7 +54,7 @@ public class GUI_Handler : MonoBehaviour
 		usedGUISkin = null;
 		
 		GUIPage.OnPageFadingEnded -= HandlePageFadingEvents;
-		lastPage = null;
+		pageStack = null;
 	}
 	
 	void ChooseSkin()
@@ -89,8 +89,8 @@ public class GUI_Handler : MonoBehaviour
 	/// </summary>
 	public void NewScene(GUIPageToOpen PageId, GameObject SceneBaseMenu, Camera[] sceneCameras)
 	{
-		lastPage = new List<PageInstance>();
-		lastPage.Add(new PageInstance(PageId, SceneBaseMenu));
+		pageStack = new List<PageInstance>();
+		pageStack.Add(new PageInstance(PageId, SceneBaseMenu));
 		
 		_SceneCameras = sceneCameras;
 		
@@ -112,7 +112,7 @@ public class GUI_Handler : MonoBehaviour
 		#endregion
 		
 		if(OnPageCounterChanged != null)
-			OnPageCounterChanged(lastPage.Count);
+			OnPageCounterChanged(pageStack.Count);
 		Resources.UnloadUnusedAssets();
 		System.GC.Collect();
 	}
@@ -124,9 +124,9 @@ public class GUI_Handler : MonoBehaviour
 	public void NewPage(GUIPageToOpen source)
 	{
 		// check if Page is already open
-		for(int i=lastPage.Count - 1; i > -1; i--)
+		for(int i=pageStack.Count - 1; i > -1; i--)
 		{
-			if(source == lastPage[i].pageId)
+			if(source == pageStack[i].pageId)
 			{
 				Debug.Log("Desired page already loaded");
 				if(i == 0)
@@ -152,27 +152,27 @@ public class GUI_Handler : MonoBehaviour
 			StartCoroutine("LoadCameraScene");
 			break;
 		case GUIPageToOpen.Credits:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(creditsObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(creditsObject)));
 			break;
 		case GUIPageToOpen.ProductNavigation:
 			// Navigation pages replace the stack above the base menu; the current top page fades
 			// out rather than being destroyed at once.
 			RemovePagesInBackground();
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(ProductNavigationObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(ProductNavigationObject)));
 			break;
 		case GUIPageToOpen.VisualizeNavigation:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(VisualizeNavigationObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(VisualizeNavigationObject)));
 			break;
 		case GUIPageToOpen.InspirationNavigation:
 			RemovePagesInBackground();
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(InspirationNavigationObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(InspirationNavigationObject)));
 			break;
 		case GUIPageToOpen.ShopNavigation:
 			RemovePagesInBackground();
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(ShopNavigationObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(ShopNavigationObject)));
 			break;
 		case GUIPageToOpen.ShopInfo:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(ShopPageObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(ShopPageObject)));
 			break;
 		// Shows the shop list with a location-search popup on top; LocationSearchFinished later
 		// closes the popup and opens the found shop.
@@ -183,36 +183,36 @@ public class GUI_Handler : MonoBehaviour
 			LocationFinder.GetNextShopLocation(this);
 			break;
 		case GUIPageToOpen.ProductInfo:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(ProductPageObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(ProductPageObject)));
 			break;
 		case GUIPageToOpen.MinimalProductInfo:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(MinimalProductInfoObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(MinimalProductInfoObject)));
 			break;
 		case GUIPageToOpen.DesignerInfo:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(DesignerPageObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(DesignerPageObject)));
 			break;
 		case GUIPageToOpen.VisualizeProduct:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(VisualizeProductObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(VisualizeProductObject)));
 			break;
 		case GUIPageToOpen.SceneNavigation:
 			if(DeviceProperties.isTablet)
 				RemovePagesInBackground();
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(AlbumAndSceneNavigationObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(AlbumAndSceneNavigationObject)));
 			break;
 		case GUIPageToOpen.SceneInfo:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(SceneInfoObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(SceneInfoObject)));
 			break;
 		case GUIPageToOpen.SaveInfo:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(SaveInfoObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(SaveInfoObject)));
 			break;
 		case GUIPageToOpen.HelpPage:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(HelpPageObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(HelpPageObject)));
 			break;
 		case GUIPageToOpen.LocationSearch:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(LocationSearchObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(LocationSearchObject)));
 			break;
 		case GUIPageToOpen.AndroidQuit:
-			lastPage.Insert(0, new PageInstance(source, (GameObject)Instantiate(AndroidQuitObject)));
+			pageStack.Insert(0, new PageInstance(source, (GameObject)Instantiate(AndroidQuitObject)));
 			break;
 		// The error and loading screens are not put in the stack, so Backwards and the page
 		// counter ignore them.
@@ -225,12 +225,12 @@ public class GUI_Handler : MonoBehaviour
 		}
 		
 		//deaktivate other Gameobjects - DontDestroy will result in CPU lost!
-		for(int i = lastPage.Count - 1; i > 0; i--)
+		for(int i = pageStack.Count - 1; i > 0; i--)
 		{
-			lastPage[i].pageObject.SendMessage("GUIDeaktivate", i + 1, SendMessageOptions.DontRequireReceiver);
+			pageStack[i].pageObject.SendMessage("GUIDeaktivate", i + 1, SendMessageOptions.DontRequireReceiver);
 		}
 		if(OnPageCounterChanged != null)
-			OnPageCounterChanged(lastPage.Count);
+			OnPageCounterChanged(pageStack.Count);
 	}
 	
 	void RemovePagesInBackground()
@@ -243,23 +243,23 @@ public class GUI_Handler : MonoBehaviour
 		
 		// Starts below the base menu at the last index; index 0 is faded, not destroyed, so its
 		// fade-end event removes it from the stack later.
-		for(int i = lastPage.Count - 2; i > -1 ; i--)
+		for(int i = pageStack.Count - 2; i > -1 ; i--)
 		{
 			if(i == 0)
 			{
-				lastPage[i].pageScript.FadeOut();
+				pageStack[i].pageScript.FadeOut();
 				break;
 			}
 			
 			// The object is reactivated before DestroyImmediate, the same order used in Backwards
 			// and LoadCameraScene.
-			lastPage[i].pageObject.active = true;
-			DestroyImmediate(lastPage[i].pageObject);
-			lastPage.RemoveAt(i);
+			pageStack[i].pageObject.active = true;
+			DestroyImmediate(pageStack[i].pageObject);
+			pageStack.RemoveAt(i);
 		}
 		
 		ActiveObjects.Resett();
-		lastPage[lastPage.Count - 1].pageObject.SetActiveRecursively(true);
+		pageStack[pageStack.Count - 1].pageObject.SetActiveRecursively(true);
 	}
 	
 	public void Backwards()
@@ -275,7 +275,7 @@ public class GUI_Handler : MonoBehaviour
 	{
 		// ArrayId must be below the page count, or there would be nothing left to show under the
 		// top page.
-		if(ArrayId >= lastPage.Count)
+		if(ArrayId >= pageStack.Count)
 		{
 			Debug.LogWarning("Nice Try to Kill more then all Pages, get a better Idea!");
 			return;
@@ -284,13 +284,13 @@ public class GUI_Handler : MonoBehaviour
 		// destroy depending GameObjects
 		for(int i = ArrayId - 1; i > 0; i--)
 		{
-			lastPage[i].pageObject.active = true;
-			DestroyImmediate(lastPage[i].pageObject);
-			lastPage.RemoveAt(i);
+			pageStack[i].pageObject.active = true;
+			DestroyImmediate(pageStack[i].pageObject);
+			pageStack.RemoveAt(i);
 		}
 		
 		// activate camera when all open Pages are deleted
-		if(lastPage.Count < 3)
+		if(pageStack.Count < 3)
 		{
 			ActiveObjects.Resett();
 			for(int i = _SceneCameras.Length-1; i > -1; i--)
@@ -300,14 +300,14 @@ public class GUI_Handler : MonoBehaviour
 		}
 		
 		// activate next Page
-		if(lastPage.Count > 1)
-			lastPage[1].pageObject.SetActiveRecursively(true);
-		lastPage[1].pageObject.SendMessage("ResetPage", SendMessageOptions.DontRequireReceiver);
+		if(pageStack.Count > 1)
+			pageStack[1].pageObject.SetActiveRecursively(true);
+		pageStack[1].pageObject.SendMessage("ResetPage", SendMessageOptions.DontRequireReceiver);
 		
-		lastPage[0].pageScript.FadeOut();
+		pageStack[0].pageScript.FadeOut();
 		
 		if(OnPageCounterChanged != null)
-			OnPageCounterChanged(lastPage.Count);
+			OnPageCounterChanged(pageStack.Count);
 	}
 	
 	/// <summary>
@@ -319,16 +319,16 @@ public class GUI_Handler : MonoBehaviour
 		ActiveObjects.Resett();
 		
 		// is page backround overlay instead of closing it
-		if(lastPage[0].pageScript.isPopup)
+		if(pageStack[0].pageScript.isPopup)
 		{
-			Destroy(lastPage[0].pageObject);
-			lastPage.RemoveAt(0);
+			Destroy(pageStack[0].pageObject);
+			pageStack.RemoveAt(0);
 		}
 		
 		// Backwards(Count-1) keeps only the base menu under the top page, which fades out.
-		if(lastPage.Count > 1 && lastPage[lastPage.Count - 1].pageId == GUIPageToOpen.Home)
+		if(pageStack.Count > 1 && pageStack[pageStack.Count - 1].pageId == GUIPageToOpen.Home)
 		{
-			Backwards (lastPage.Count - 1);
+			Backwards (pageStack.Count - 1);
 		}
 		else
 		{
@@ -348,10 +348,10 @@ public class GUI_Handler : MonoBehaviour
 	public void HomeWithSaveCheck()
 	{
 		// check if Page is Open - First close all other Pages 
-		if(lastPage.Count > 1)
+		if(pageStack.Count > 1)
 		{
 			requestHome = true;
-			Backwards (lastPage.Count - 1);
+			Backwards (pageStack.Count - 1);
 			return;
 		}
 		else if(Application.loadedLevelName == "VisualizeSzene" && SaveManager.sceneModified)
@@ -372,11 +372,11 @@ public class GUI_Handler : MonoBehaviour
 	{
 		// Runs from the end so RemoveAt(i) shifts no page still to visit; every page under the top
 		// one is removed.
-		for(int i = lastPage.Count - 1; i > 0; i--)
+		for(int i = pageStack.Count - 1; i > 0; i--)
 		{
-			lastPage[i].pageObject.active = true;
-			Destroy(lastPage[i].pageObject);
-			lastPage.RemoveAt(i);
+			pageStack[i].pageObject.active = true;
+			Destroy(pageStack[i].pageObject);
+			pageStack.RemoveAt(i);
 		}
 		
 		Debug.Log("Loading New Scene");
@@ -441,15 +441,15 @@ public class GUI_Handler : MonoBehaviour
 	{
 		if(isPageActive)
 		{
-			for(int i = lastPage.Count - 1; i > 0; i--)
+			for(int i = pageStack.Count - 1; i > 0; i--)
 			{
-				if(lastPage[i-1].pageScript.isPopup == false)
+				if(pageStack[i-1].pageScript.isPopup == false)
 				{
-					lastPage[i].pageObject.SetActiveRecursively(false);
+					pageStack[i].pageObject.SetActiveRecursively(false);
 				}
 				else
 				{
-					lastPage[i].pageScript.GUIDeaktivate(1);
+					pageStack[i].pageScript.GUIDeaktivate(1);
 				}
 			}
 		}
@@ -457,14 +457,14 @@ public class GUI_Handler : MonoBehaviour
 		{
 			// A false flag means a page finished fading out; it is removed from the stack and
 			// destroyed, and the new top page is activated.
-			for(int i= 0; i < lastPage.Count; i++)
+			for(int i= 0; i < pageStack.Count; i++)
 			{
-				if(lastPage[i].pageObject == sendingObject)
+				if(pageStack[i].pageObject == sendingObject)
 				{
 					// remove from list
-					lastPage.RemoveAt(i);
+					pageStack.RemoveAt(i);
 					// activate other pages
-					lastPage[0].pageObject.SendMessage("GUIActivate", 0, SendMessageOptions.RequireReceiver);
+					pageStack[0].pageObject.SendMessage("GUIActivate", 0, SendMessageOptions.RequireReceiver);
 					
 					Destroy(sendingObject);
 					break;
@@ -473,10 +473,10 @@ public class GUI_Handler : MonoBehaviour
 		}	
 				
 		if(OnPageCounterChanged != null)
-			OnPageCounterChanged(lastPage.Count);
+			OnPageCounterChanged(pageStack.Count);
 		 
 		// Scene cameras render only when the base menu is the sole page left.
-		if(lastPage.Count > 1)
+		if(pageStack.Count > 1)
 		{
 			for(int i = _SceneCameras.Length - 1; i > -1; i--)
 			{
@@ -531,7 +531,7 @@ public class GUI_Handler : MonoBehaviour
 	{
 		// If the top page is no longer a popup, the location search was already closed, so the
 		// result is dropped.
-		if(!lastPage[0].pageScript.isPopup)
+		if(!pageStack[0].pageScript.isPopup)
 		{
 			Debug.Log("ignore ShopSearch");
 			LocationFinder.OnLocationFound -= LocationSearchFinished;
