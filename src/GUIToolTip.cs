@@ -57,7 +57,7 @@ public class GUIToolTip : GUIPage
 	private Rect interactiveLaschenRect;
 	//GUI rects
 	private Rect titleRect;
-	private Rect decriptionRect;
+	private Rect priceRect;
 	private Rect informationButtonRect;
 	private Rect dublicateButtonRect;
 	private Rect unlockButtonRect;
@@ -117,9 +117,9 @@ public class GUIToolTip : GUIPage
 					{
 						// Touch zone around the tab texture, widened by 100 px and heightened by
 						// 50 px so the small tab is easy to hit.
-						Rect comp=new Rect(iPhoneTooltipPos.x+165-laschenTex.width/2-50,iPhoneTooltipPos.y+toolTipHeight-laschenTex.height-20,laschenTex.width+100,laschenTex.height+50);
+						Rect laschenTouchRect=new Rect(iPhoneTooltipPos.x+165-laschenTex.width/2-50,iPhoneTooltipPos.y+toolTipHeight-laschenTex.height-20,laschenTex.width+100,laschenTex.height+50);
 						
-						if(comp.Contains(iPhoneTouchPosition))
+						if(laschenTouchRect.Contains(iPhoneTouchPosition))
 						{
 							inputStartTime=Time.time;
 							
@@ -233,7 +233,7 @@ public class GUIToolTip : GUIPage
 			GUI.Box(new Rect(0,0,tooltipRect.width,tooltipRect.height),string.Empty,"TransparentRounded");
 			
 			GUI.Label(titleRect,productInformation.translatedProductHeader,"FontBoldWhite28");
-			GUI.Label(decriptionRect,productInformation.product_price,"FontRegularWhite28");
+			GUI.Label(priceRect,productInformation.product_price,"FontRegularWhite28");
 			
 			if(GUI.Button(informationButtonRect,infoIcon,"ToolTip")&&GuiActive)
 			{
@@ -372,7 +372,7 @@ public class GUIToolTip : GUIPage
 			
 			//texts
 			titleRect=new Rect(18*Screen.height/640,25*Screen.height/640,tooltipRect.width-36*Screen.height/640,20);
-			decriptionRect=new Rect(18*Screen.height/640,58*Screen.height/640,tooltipRect.width-36*Screen.height/640,20);
+			priceRect=new Rect(18*Screen.height/640,58*Screen.height/640,tooltipRect.width-36*Screen.height/640,20);
 		}
 		
 		//
@@ -424,7 +424,7 @@ public class GUIToolTip : GUIPage
 			}
 			
 			titleRect=new Rect(12*Screen.height/768,10*Screen.height/768,tooltipRect.width-24*Screen.height/768,15*Screen.height/768);
-			decriptionRect=new Rect(12*Screen.height/768,28*Screen.height/768,tooltipRect.width-24*Screen.height/768,15*Screen.height/768);
+			priceRect=new Rect(12*Screen.height/768,28*Screen.height/768,tooltipRect.width-24*Screen.height/768,15*Screen.height/768);
 		}
 	}
 	
@@ -526,7 +526,7 @@ public class GUIToolTip : GUIPage
 		highlightBool=true;
 		moveStyle=GUIMovementStyle.Undeclared;
 		
-		colorScript=(ColorPicker)highlightTarget.GetComponent<ColorPicker>();
+		colorScript=highlightTarget.GetComponent<ColorPicker>();
 		if(colorScript!=null)
 		{
 			colorList=colorScript.GetColorList();
