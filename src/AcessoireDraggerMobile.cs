@@ -98,16 +98,16 @@ public class AcessoireDraggerMobile : ObjectDraggerMobile
 	{
 		// Casts downward from 100 units above over 110 units, so it reaches 10 units below the
 		// accessory's current height and only hits the interactive layer.
-		RaycastHit[] ray = Physics.RaycastAll (target.position + Vector3.up * 100, Vector3.down, 110, 1 << ObjectDraggerInfo.InteractiveObjectLayer.value);
+		RaycastHit[] hits = Physics.RaycastAll (target.position + Vector3.up * 100, Vector3.down, 110, 1 << ObjectDraggerInfo.InteractiveObjectLayer.value);
 		float height = 0;
 		Transform parent = null;
 		// The accessory's own collider is skipped, and the highest hit becomes both the new height
 		// and the new parent; with no hit the height becomes 0 and the parent is cleared.
-		for (int i = ray.Length - 1; i > -1; i--) {
-			if (ray [i].transform != target) {
-				if (ray [i].point.y > height) {
-					height = ray [i].point.y;
-					parent = ray [i].transform;
+		for (int i = hits.Length - 1; i > -1; i--) {
+			if (hits [i].transform != target) {
+				if (hits [i].point.y > height) {
+					height = hits [i].point.y;
+					parent = hits [i].transform;
 				}
 			}
 		}

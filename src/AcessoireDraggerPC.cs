@@ -17,10 +17,10 @@ public class AcessoireDraggerPC : ObjectDraggerPC
 			return;
 		}
 
-		Vector2 playerLookInput = new Vector2 (Mathf.Clamp (Input.mousePosition.x, 0.0f, Screen.width), Mathf.Clamp (Input.mousePosition.y, 0.0f, Screen.height));
+		Vector2 clampedMousePosition = new Vector2 (Mathf.Clamp (Input.mousePosition.x, 0.0f, Screen.width), Mathf.Clamp (Input.mousePosition.y, 0.0f, Screen.height));
 		if (myMoveBehaviour == MoveBehaviour.drag) {
 		
-			Ray camRay = camera.ScreenPointToRay (new Vector3 (playerLookInput.x + dragCorrection.x, playerLookInput.y + dragCorrection.y, 0));
+			Ray camRay = camera.ScreenPointToRay (new Vector3 (clampedMousePosition.x + dragCorrection.x, clampedMousePosition.y + dragCorrection.y, 0));
 			float directionY = camRay.direction.y;
 			if (directionY >= 0) {
 				directionY = -0.01f;
@@ -42,7 +42,7 @@ public class AcessoireDraggerPC : ObjectDraggerPC
 			return;
 		} else if (myMoveBehaviour == MoveBehaviour.rotate) {
 			//cross produkt
-			Ray camRay = camera.ScreenPointToRay (new Vector3 (playerLookInput.x, playerLookInput.y, 0));
+			Ray camRay = camera.ScreenPointToRay (new Vector3 (clampedMousePosition.x, clampedMousePosition.y, 0));
 			// The cursor ray is intersected at the grab height so the rotation follows the cursor
 			// at that level.
 			// A ray level with that plane or pointing away from it never meets it: the piece keeps
@@ -52,11 +52,11 @@ public class AcessoireDraggerPC : ObjectDraggerPC
 			}
 			float travelledLength = (draghelperPos.y - camRay.origin.y) / camRay.direction.y;
 			draghelperPos = camRay.GetPoint (travelledLength);
-			Vector3 currentDragDirection = new Vector3 (target.position.x, 0, target.position.z);
+			Vector3 targetFloorPosition = new Vector3 (target.position.x, 0, target.position.z);
 			// from the current position, assume that we are holding the object following the mouse
 			Vector3 mouseDraggingVector = new Vector3 (draghelperPos.x, 0, draghelperPos.z);
 			// we derive the rotation quaternion resulted by the mouse dragging by going form the first world point to the second
-			Quaternion mouseDraggedRotation = Quaternion.FromToRotation (rotateCorrection, mouseDraggingVector - currentDragDirection);
+			Quaternion mouseDraggedRotation = Quaternion.FromToRotation (rotateCorrection, mouseDraggingVector - targetFloorPosition);
 			target.rotation = rotationstart * mouseDraggedRotation;
 		}
 		if (myMoveBehaviour == MoveBehaviour.finished) {
@@ -69,16 +69,16 @@ public class AcessoireDraggerPC : ObjectDraggerPC
 	{
 		// Casts down through a 110-unit span on the interactive layer to find the surface under
 		// the accessory.
-		RaycastHit[] ray = Physics.RaycastAll (target.position + Vector3.up * 100, Vector3.down, 110, 1 << ObjectDraggerInfo.InteractiveObjectLayer.value);
+		RaycastHit[] hits = Physics.RaycastAll (target.position + Vector3.up * 100, Vector3.down, 110, 1 << ObjectDraggerInfo.InteractiveObjectLayer.value);
 		float height = 0;
 		Transform parent = null;
 		// The accessory sits on the highest hit other than itself and becomes its child; with no
 		// hit it drops to y 0 and is unparented.
-		for (int i = ray.Length - 1; i > -1; i--) {
-			if (ray [i].transform != target) {
-				if (ray [i].point.y > height) {
-					height = ray [i].point.y;
-					parent = ray [i].transform;
+		for (int i = hits.Length - 1; i > -1; i--) {
+			if (hits [i].transform != target) {
+				if (hits [i].point.y > height) {
+					height = hits [i].point.y;
+					parent = hits [i].transform;
 				}
 			}
 		}

@@ -15,10 +15,10 @@ public class FurnitureDraggerPC : ObjectDraggerPC
 
 		// The mouse position is clamped to the screen so that dragging past the window edge cannot
 		// produce extreme rays.
-		Vector2 playerLookInput = new Vector2 (Mathf.Clamp (Input.mousePosition.x, 0.0f, Screen.width), Mathf.Clamp (Input.mousePosition.y, 0.0f, Screen.height));
+		Vector2 clampedMousePosition = new Vector2 (Mathf.Clamp (Input.mousePosition.x, 0.0f, Screen.width), Mathf.Clamp (Input.mousePosition.y, 0.0f, Screen.height));
 		if (myMoveBehaviour == MoveBehaviour.drag) {
 			//kameraretning med middelpunkt af objektet
-			Ray camRay = camera.ScreenPointToRay (new Vector3 (playerLookInput.x + dragCorrection.x, playerLookInput.y + dragCorrection.y, 0));
+			Ray camRay = camera.ScreenPointToRay (new Vector3 (clampedMousePosition.x + dragCorrection.x, clampedMousePosition.y + dragCorrection.y, 0));
 			float directionY = camRay.direction.y;
 			if (directionY >= 0) {
 				directionY = -0.01f;
@@ -85,7 +85,7 @@ public class FurnitureDraggerPC : ObjectDraggerPC
 		} else if (myMoveBehaviour == MoveBehaviour.rotate) {
 
 			//cross produkt
-			Ray camRay = camera.ScreenPointToRay (new Vector3 (playerLookInput.x, playerLookInput.y, 0));
+			Ray camRay = camera.ScreenPointToRay (new Vector3 (clampedMousePosition.x, clampedMousePosition.y, 0));
 			// The cursor ray is intersected with the horizontal plane at the original hit height,
 			// so the grab point stays at its grab height.
 			// A ray level with that plane or pointing away from it never meets it: the piece keeps
@@ -95,11 +95,11 @@ public class FurnitureDraggerPC : ObjectDraggerPC
 			}
 			float travelledLength = (draghelperPos.y - camRay.origin.y) / camRay.direction.y;
 			draghelperPos = camRay.GetPoint (travelledLength);
-			Vector3 currentDragDirection = new Vector3 (target.position.x, 0, target.position.z);
+			Vector3 targetFloorPosition = new Vector3 (target.position.x, 0, target.position.z);
 			// from the current position, assume that we are holding the object following the mouse
 			Vector3 mouseDraggingVector = new Vector3 (draghelperPos.x, 0, draghelperPos.z);
 			// we derive the rotation quaternion resulted by the mouse dragging by going form the first world point to the second
-			Quaternion mouseDraggedRotation = Quaternion.FromToRotation (rotateCorrection, mouseDraggingVector - currentDragDirection);
+			Quaternion mouseDraggedRotation = Quaternion.FromToRotation (rotateCorrection, mouseDraggingVector - targetFloorPosition);
 			target.rotation = rotationstart * mouseDraggedRotation;
 		}
 		if (myMoveBehaviour == MoveBehaviour.finished) {
