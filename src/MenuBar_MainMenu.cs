@@ -99,53 +99,53 @@ public class MenuBar_MainMenu : GUIPage
 		GUI.skin = gSkin;
 		GUI.depth = -5;
 		GUI.DrawTexture(barRect, black);
-		bool test;
+		bool lastToggle;
 		
-		test = buttonToggle[0];
+		lastToggle = buttonToggle[0];
 		// Only a change from off to on acts; clicking a button that is already on does nothing,
-		// because test is true.
-		if(GUI.Toggle(homeButtonRect, buttonToggle[0], new GUIContent(LanguageManager.GetString("home"), homeIcon), "MenuBarButton") != test)
+		// because lastToggle is true.
+		if(GUI.Toggle(homeButtonRect, buttonToggle[0], new GUIContent(LanguageManager.GetString("home"), homeIcon), "MenuBarButton") != lastToggle)
 		{
-			if(test == false)
+			if(lastToggle == false)
 			{
 				buttonToggle[0] = true;
 				guiHandler.Home();
 			}
 		}
 
-		test = buttonToggle[1];
-		if(GUI.Toggle(catalogueButtonRect, buttonToggle[1], new GUIContent(LanguageManager.GetString("catalogue"), catalogueIcon), "MenuBarButton") != test)
+		lastToggle = buttonToggle[1];
+		if(GUI.Toggle(catalogueButtonRect, buttonToggle[1], new GUIContent(LanguageManager.GetString("catalogue"), catalogueIcon), "MenuBarButton") != lastToggle)
 		{
-			if(test == false)
+			if(lastToggle == false)
 			{
 				buttonToggle[1] = true;
 				guiHandler.NewPage(GUIPageToOpen.ProductNavigation);
 			}
 		}
-		test = buttonToggle[2];
-		if(GUI.Toggle(inspiratonButtonRect, buttonToggle[2], new GUIContent(LanguageManager.GetString("inspiration"), inspirationIcon), "MenuBarButton") != test)
+		lastToggle = buttonToggle[2];
+		if(GUI.Toggle(inspiratonButtonRect, buttonToggle[2], new GUIContent(LanguageManager.GetString("inspiration"), inspirationIcon), "MenuBarButton") != lastToggle)
 		{
-			if(test == false)
+			if(lastToggle == false)
 			{
 				buttonToggle[2] = true;
 				guiHandler.NewPage(GUIPageToOpen.InspirationNavigation);
 			}
 		}
 		
-		test = buttonToggle[3];
-		if(GUI.Toggle(visualizeButtonRect, buttonToggle[3], new GUIContent(LanguageManager.GetString("visualizePlural"), visualizeIcon), "MenuBarButton") != test)
+		lastToggle = buttonToggle[3];
+		if(GUI.Toggle(visualizeButtonRect, buttonToggle[3], new GUIContent(LanguageManager.GetString("visualizePlural"), visualizeIcon), "MenuBarButton") != lastToggle)
 		{
-			if(test == false)
+			if(lastToggle == false)
 			{
 				buttonToggle[3] = true;
 				guiHandler.NewPage(GUIPageToOpen.SceneNavigation);
 			}
 		}
 		
-		test = buttonToggle[4];
-		if(GUI.Toggle(shopButtonRect, buttonToggle[4], new GUIContent(LanguageManager.GetString("shops"), shopIcon), "MenuBarButton") != test)
+		lastToggle = buttonToggle[4];
+		if(GUI.Toggle(shopButtonRect, buttonToggle[4], new GUIContent(LanguageManager.GetString("shops"), shopIcon), "MenuBarButton") != lastToggle)
 		{
-			if(test == false)
+			if(lastToggle == false)
 			{
 				buttonToggle[4] = true;
 				guiHandler.NewPage(GUIPageToOpen.NextShop);

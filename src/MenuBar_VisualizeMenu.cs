@@ -70,33 +70,33 @@ public class MenuBar_VisualizeMenu : GUIPage
         barRect = new Rect(0, Screen.height - 45 * Screen.height / 768, Screen.width, 45 * Screen.height / 768);
 
         // Splits the width, minus a left margin of width/51, into five equal slots. Each button is
-        // centred at margin + (k + 0.5) * position. At 1280 wide the margin is 25 and position is
+        // centred at margin + (k + 0.5) * slotWidth. At 1280 wide the margin is 25 and slotWidth is
         // 251.
-        int position = (Screen.width - Screen.width / 51) / 5;
+        int slotWidth = (Screen.width - Screen.width / 51) / 5;
         GUIStyle menuButtonStyle = gSkin.GetStyle("MenuBarButton");
 
         // The width follows the localized label plus 37/768 of the screen height, so a longer
         // translation gives a wider button.
         float buttonWidth = (menuButtonStyle.CalcSize(new GUIContent(LanguageManager.GetString("home"))).x + 37 * Screen.height / 768);
-        homeButtonRect = new Rect((Screen.width / 51 + 0.5f * position - (buttonWidth / 2)), Screen.height - 41 * Screen.height / 768, buttonWidth, 35 * Screen.height / 768);
+        homeButtonRect = new Rect((Screen.width / 51 + 0.5f * slotWidth - (buttonWidth / 2)), Screen.height - 41 * Screen.height / 768, buttonWidth, 35 * Screen.height / 768);
         homeButtonRect = CalculateRectOverflow(homeButtonRect, menuButtonStyle.overflow);
 
         buttonWidth = (menuButtonStyle.CalcSize(new GUIContent(LanguageManager.GetString("addProduct"))).x + 37 * Screen.height / 768);
-        catalogueButtonRect = new Rect(Screen.width / 51 + 1.5f * position - buttonWidth / 2, Screen.height - 41 * Screen.height / 768, buttonWidth, 35 * Screen.height / 768);
+        catalogueButtonRect = new Rect(Screen.width / 51 + 1.5f * slotWidth - buttonWidth / 2, Screen.height - 41 * Screen.height / 768, buttonWidth, 35 * Screen.height / 768);
         catalogueButtonRect = CalculateRectOverflow(catalogueButtonRect, menuButtonStyle.overflow);
 
         buttonWidth = (menuButtonStyle.CalcSize(new GUIContent(LanguageManager.GetString("hideTooltip"))).x + 37 * Screen.height / 768);
-        tooltipButtonRect = new Rect(Screen.width / 51 + 2.5f * position - buttonWidth / 2, Screen.height - 41 * Screen.height / 768, buttonWidth, 35 * Screen.height / 768);
+        tooltipButtonRect = new Rect(Screen.width / 51 + 2.5f * slotWidth - buttonWidth / 2, Screen.height - 41 * Screen.height / 768, buttonWidth, 35 * Screen.height / 768);
         tooltipButtonRect = CalculateRectOverflow(tooltipButtonRect, menuButtonStyle.overflow);
 
         buttonWidth = (menuButtonStyle.CalcSize(new GUIContent(LanguageManager.GetString("hideScale"))).x + 37 * Screen.height / 768);
-        showscaleButtonRect = new Rect(Screen.width / 51 + 3.5f * position - buttonWidth / 2, Screen.height - 41 * Screen.height / 768, buttonWidth, 35 * Screen.height / 768);
+        showscaleButtonRect = new Rect(Screen.width / 51 + 3.5f * slotWidth - buttonWidth / 2, Screen.height - 41 * Screen.height / 768, buttonWidth, 35 * Screen.height / 768);
         showscaleButtonRect = CalculateRectOverflow(showscaleButtonRect, menuButtonStyle.overflow);
 
         buttonWidth = (menuButtonStyle.CalcSize(new GUIContent(LanguageManager.GetString("saveImage"))).x + 37 * Screen.height / 768);
         // The save button is mirrored from the right edge instead of being placed at slot 4.5, so
         // it sits one margin in from the right.
-        saveButtonRect = new Rect(Screen.width - Screen.width / 51 - 0.5f * position - buttonWidth / 2, Screen.height - 41 * Screen.height / 768, buttonWidth, 35 * Screen.height / 768);
+        saveButtonRect = new Rect(Screen.width - Screen.width / 51 - 0.5f * slotWidth - buttonWidth / 2, Screen.height - 41 * Screen.height / 768, buttonWidth, 35 * Screen.height / 768);
         saveButtonRect = CalculateRectOverflow(saveButtonRect, menuButtonStyle.overflow);
         /////////////////////   Invisible Stuff   //////////////////
         androidBarRect = new Rect(0, Screen.height - 2, Screen.width, 2);
@@ -174,8 +174,8 @@ public class MenuBar_VisualizeMenu : GUIPage
                 // When there is no previous target, or it is the scale overlay, the first object
                 // with the furniture tag is used. If none exists the click does nothing.
                 if (newHighlightTarget == null || newHighlightTarget.gameObject.name == "ScaleObject") {
-                    GameObject m = GameObject.FindGameObjectWithTag(ObjectDraggerInfo.furnitureTag);
-                    newHighlightTarget = m != null ? m.transform : null;
+                    GameObject furniture = GameObject.FindGameObjectWithTag(ObjectDraggerInfo.furnitureTag);
+                    newHighlightTarget = furniture != null ? furniture.transform : null;
                 }
 
                 if (newHighlightTarget != null)
