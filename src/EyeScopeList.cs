@@ -462,7 +462,7 @@ public class EyeScopeList
 					
 						navigationButtons[i].headerRect = new Rect(	
 							                                         navigationButtons[i].buttonRect.x + ((navigationButtons[i].buttonRect.width / 2f) - (adjustSize.x / 2f)), 
-					                                                 navigationButtons[i].buttonRect.y + 24 * (float)navigationButtons[i].buttonRect.height / 30, 
+					                                                 navigationButtons[i].buttonRect.y + 24 * navigationButtons[i].buttonRect.height / 30, 
 					                                                 adjustSize.x, 
 					                                                 32 * Screen.height / 768);
 
@@ -476,7 +476,7 @@ public class EyeScopeList
 					
 						navigationButtons[i].headerRect = new Rect(	
 						                                         navigationButtons[i].buttonRect.x + ((navigationButtons[i].buttonRect.width / 2f) - (adjustSize2.x / 2f)), 
-						                                         navigationButtons[i].buttonRect.y + 24 * (float)navigationButtons[i].buttonRect.height / 30, 
+						                                         navigationButtons[i].buttonRect.y + 24 * navigationButtons[i].buttonRect.height / 30, 
 						                                         adjustSize2.x, 
 						                                         32 * Screen.height / 768);
 
@@ -490,7 +490,7 @@ public class EyeScopeList
 					
 						navigationButtons[i].headerRect = new Rect(	
 						                                         navigationButtons[i].buttonRect.x + ((navigationButtons[i].buttonRect.width / 2f) - (adjustSize3.x / 2f)), 
-						                                         navigationButtons[i].buttonRect.y + 23 * (float)navigationButtons[i].buttonRect.height / 30, 
+						                                         navigationButtons[i].buttonRect.y + 23 * navigationButtons[i].buttonRect.height / 30, 
 						                                         adjustSize3.x, 
 						                                         Screen.height / 16);
 
@@ -504,7 +504,7 @@ public class EyeScopeList
 					
 						navigationButtons[i].headerRect = new Rect(	
 						                                         navigationButtons[i].buttonRect.x + ((navigationButtons[i].buttonRect.width / 2f) - (adjustSize4.x / 2f)), 
-						                                         navigationButtons[i].buttonRect.y + 23 * (float)navigationButtons[i].buttonRect.height / 30, 
+						                                         navigationButtons[i].buttonRect.y + 23 * navigationButtons[i].buttonRect.height / 30, 
 						                                         adjustSize4.x, 
 						                                         Screen.height / 16);	
 
