@@ -221,8 +221,7 @@ public class SaveManager : MonoBehaviour {
     }
 
     public static SaveScenePoint[] GetAlbumNavigation() {
-        SaveScenePoint[] albumList = DatabaseManager.loadAndSaveAcessObject.GetAlbumList();
-        return albumList;
+        return DatabaseManager.loadAndSaveAcessObject.GetAlbumList();
     }
 
     public static SaveScenePoint[] GetScenesInAlbum(int albumId) {
