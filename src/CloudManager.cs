@@ -70,12 +70,12 @@ public static class CloudManager {
 		InteractiveObjectInstance[] ObjectInstances = 
 				DatabaseManager.loadAndSaveAcessObject.ReadInteractiveObjectInstances (sceneId);
 		SceneSharingInformation sceneShareInfo = new SceneSharingInformation (sceneInfo,albumInfo,ObjectInstances);
-		string sharedSceneInfo = JsonWriter.Serialize (sceneShareInfo);
-		Debug.Log (sharedSceneInfo);
+		string sharedSceneJson = JsonWriter.Serialize (sceneShareInfo);
+		Debug.Log (sharedSceneJson);
 
 		// prepare the wwwform with the files to send
 		WWWForm form = new WWWForm ();
-		form.AddField ("sharedSceneData", sharedSceneInfo);
+		form.AddField ("sharedSceneData", sharedSceneJson);
 		form.AddBinaryData ("AlbumBackground", 
 				File.ReadAllBytes (FileManager.savePath + sceneInfo.Albumid.ToString () + "/AlbumBackground.jpg"),
 				"AlbumBackground.jpg", "image/jpeg");
@@ -86,7 +86,7 @@ public static class CloudManager {
 		// add a signature of the json as header; form.headers gives a new table each time, so this one
 		// is sent with the form's data
 		Hashtable headers = form.headers;
-		headers.Add ("signature",MD5Hasher.GetSignature(sharedSceneInfo));
+		headers.Add ("signature",MD5Hasher.GetSignature(sharedSceneJson));
 
 		// now we can start the upload
 		if (OnUploadStatusChanged != null) {

@@ -37,11 +37,11 @@ public class GUIAlbumSelection : GUIPage
 
         CalculateRects();
 
-		SaveScenePoint[] arr = SaveManager.GetAlbumNavigation();
+		SaveScenePoint[] albumList = SaveManager.GetAlbumNavigation();
 
-        StartCoroutine(LoadSceneImages(arr));
+        StartCoroutine(LoadSceneImages(albumList));
 
-		eyeScopeListen.Add(new AlbumEyeScopeList(arr, CreateListPostions()));
+		eyeScopeListen.Add(new AlbumEyeScopeList(albumList, CreateListPostions()));
 		// The root album list starts at level 1 so it takes input at once.
 		eyeScopeListen[0].SetToLevel(1);
 

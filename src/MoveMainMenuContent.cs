@@ -9,11 +9,11 @@ public class MoveMainMenuContent : MonoBehaviour
     /// </summary>
     private static bool alreadysPlayed = false;
     private Vector3 startVector;
-    private Vector3 endPoints;
+    private Vector3 endPosition;
 
     void Start() {
         if (!alreadysPlayed) {
-            endPoints = ContentToMove.position;
+            endPosition = ContentToMove.position;
             // Starts the content five times as far from this object as its resting position, so it
             // slides in from there.
             ContentToMove.position = transform.position + (ContentToMove.position - transform.position) * 5;
@@ -28,10 +28,10 @@ public class MoveMainMenuContent : MonoBehaviour
             return;
         }
 
-        if ((ContentToMove.position - endPoints).sqrMagnitude > 0.02f) {
+        if ((ContentToMove.position - endPosition).sqrMagnitude > 0.02f) {
             // Moves 3% of the remaining distance each frame, so the speed depends on frame rate.
             // It stops once within about 0.14 units (squared distance 0.02).
-            ContentToMove.position = Vector3.Lerp(ContentToMove.position, endPoints, 0.03f);
+            ContentToMove.position = Vector3.Lerp(ContentToMove.position, endPosition, 0.03f);
         }
         else {
             alreadysPlayed = true;

@@ -31,8 +31,8 @@ public class QualityManager : MonoBehaviour {
 		GUI_Handler.OnPageCounterChanged += ChangePageCounter;
 	}
 
-	void ChangePageCounter(int getCounter) {
-			pageCounter = getCounter;
+	void ChangePageCounter(int pageCount) {
+			pageCounter = pageCount;
 			DecideQuality();
 	} 
 
