@@ -142,7 +142,7 @@ public class SaveTests
 		Assert.Null(EtceteraAndroid.alert);
 	}
 
-	/// <summary>A new photo without furniture saves its album and only the empty scene, and opens that scene (with furniture the furnished one after it: the job test).</summary>
+	/// <summary>A new photo without furniture saves its album and only the empty scene, and opens that scene (with furniture, the furnished one after it: SavingAFurnishedNewPhotoWritesImagesAndRowsAndReopensIt).</summary>
 	[Fact]
 	public void ANewPhotoWithoutFurnitureOpensItsSavedEmptyScene()
 	{
