@@ -32,8 +32,7 @@ namespace UnityEngine
 		public void RecalculateNormals() { } // nothing reads normals here
 		internal Mesh Engine_Copy()
 		{
-			Mesh m = new Mesh { name = name + " Instance", verts = verts, uvs = uvs, tris = tris, bounds = bounds };
-			return m;
+			return new Mesh { name = name + " Instance", verts = verts, uvs = uvs, tris = tris, bounds = bounds };
 		}
 		/// <summary>A box of the given size centred on the origin (8 corners, 12 triangles).</summary>
 		internal static Mesh Engine_Box(Vector3 size)
